@@ -1,0 +1,68 @@
+using UnityEngine;
+using System;
+
+public static class ArrayExtensions {
+  public static T RandomItem<T>(this T[] array) {
+    // The integer Range excludes its upper bound, so any index is valid; an empty array throws.
+    return array[UnityEngine.Random.Range(0, array.Length)];
+  }
+
+  public static T[] RandomArray<T>(this T[] array, int count) {
+    T[] result = new T[count];
+    for (int i = 0; i < count; i++) {
+      // Distinct picks are made only when count is below the array length; otherwise repeats are
+      // allowed so the loop cannot run forever.
+      if (count < array.Length) {
+        T random = array.RandomItem();
+        while (result.Contains(random)) {
+          random = array.RandomItem();
+        }
+        result[i] = random;
+      } else {
+        result[i] = array.RandomItem();
+      }
+    }
+
+    return result;
+  }
+
+  public static T[] RandomArray<T>(this T[] array, int count, bool canRepeat) {
+    T[] result = new T[count];
+    for (int i = 0; i < count; i++) {
+      if (count < array.Length) {
+        T random = array.RandomItem();
+        if (!canRepeat) {
+          while (result.Contains(random)) {
+            random = array.RandomItem();
+          }
+        }
+        result[i] = random;
+      } else {
+        result[i] = array.RandomItem();
+      }
+    }
+
+    return result;
+  }
+
+  public static bool Contains<T> (this T[] array, T obj) {
+    for (int i = 0; i < array.Length; i++) {
+      // Null slots are skipped, so a null value is never found.
+      if (array[i] != null && array[i].Equals(obj)) {
+        return true;
+      }
+    }
+
+    return false;
+  }
+
+  public static Transform[] Childs(this Transform transform) {
+    Transform[] result = new Transform[transform.childCount];
+
+    for (int i = 0; i < transform.childCount; i++) {
+      result[i] = transform.GetChild(i);
+    }
+
+    return result;
+  }
+}
