@@ -1,10 +1,19 @@
 using UnityEngine;
 using System;
+using System.Collections.Generic;
 
 public static class ArrayExtensions {
   public static T RandomItem<T>(this T[] array) {
     // The integer Range excludes its upper bound, so any index is valid; an empty array throws.
     return array[UnityEngine.Random.Range(0, array.Length)];
+  }
+
+  public static T RandomItem<T>(this List<T> list) {
+    // An empty list gives the default value, which callers test for null.
+    if (list.Count == 0) {
+      return default(T);
+    }
+    return list[UnityEngine.Random.Range(0, list.Count)];
   }
 
   public static T[] RandomArray<T>(this T[] array, int count) {

@@ -129,6 +129,6 @@ public class Food : MonoBehaviour
     }
     public void SetTrigger(bool isTrigger)
     {
-        mainCollader.isTrigger = true;
+        mainCollader.isTrigger = isTrigger;
     }
 }

@@ -57,7 +57,7 @@ public class Health : StatAbility
         UIController.Instance.damageFader.color = new Color(1, 0, 0, 0);
         damageFade = false;
     }
-    public bool ApplyDamage(float damage, bool isAttack)
+    public bool ApplyDamage(float damage, bool isAttack = false)
     {
         // A Value of exactly zero ignores further damage and returns false, so Die does not run a
         // second time.

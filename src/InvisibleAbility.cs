@@ -76,7 +76,7 @@ public class InvisibleAbility : ActiveAbility
     void SimpleMaterial()
     {
         // Visibility comes back by reapplying the current customization.
-        customizeAbillity.SetCustom(customizeAbillity.level);
+        customizeAbillity.SetCustom(customizeAbillity.selected);
     }
 
     #endregion

@@ -62,12 +62,12 @@ public class MecanimHelper: MonoBehaviour
 	/// Calls every method named functionName on the object and its children after
 	/// animationEvent.delay seconds.
 	/// </summary>
-	public static void SetAnimationEvent(AnimationEvent animationEvent)
+	public static void SetAnimationEvent(CharacterAction.AnimationEvent animationEvent)
 	{
         Instance().StartCoroutine(Instance().ApplyEvent(animationEvent));
 	}
 
-    IEnumerator ApplyEvent(AnimationEvent animationEvent)
+    IEnumerator ApplyEvent(CharacterAction.AnimationEvent animationEvent)
     {
         yield return new WaitForSeconds(animationEvent.delay);
         animationEvent.go.BroadcastMessage(animationEvent.functionName);

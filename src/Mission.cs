@@ -17,7 +17,7 @@ public class Mission : MonoBehaviour {
 	/// <summary>
 	/// Returns true only when this call completed the current task.
 	/// </summary>
-	public static bool Progress(TaskType progressType, int count)
+	public static bool Progress(TaskType progressType, int count = 1)
 	{
 		if(!MissionManager.Instance.missionMode)
 			return false;

@@ -58,7 +58,7 @@ public class DalrarelSource : AdmanSource {
                               , soundData
                               , bannerData
                               , statData
-                              , new AdmanSettingsData (false));
+                              , new AdmanSettingsData (false, null));
     }
 
     public AdmanData ParseXml(String data) {

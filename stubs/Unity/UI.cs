@@ -1,0 +1,319 @@
+// Stand-in for Unity's UI (UnityEngine.UI, UnityEngine.Events, UnityEngine.EventSystems), written
+// for this project: the components hold their values; clicks come from the host (UnityHost.Engine).
+using System;
+using System.Collections.Generic;
+using System.Reflection;
+
+namespace UnityEngine.Events
+{
+    public delegate void UnityAction();
+
+    public delegate void UnityAction<T0>(T0 arg0);
+
+    // A listener set in the inspector: a target, a method name and one fixed argument.
+    [Serializable]
+    public class PersistentCall
+    {
+        public Object target;
+        public string methodName;
+        public int argumentKind;
+        public int intArgument;
+        public float floatArgument;
+        public string stringArgument;
+        public bool boolArgument;
+        public Object objectArgument;
+
+        internal void Invoke(object dynamicArgument, bool hasDynamic)
+        {
+            if (!target)
+            {
+                return;
+            }
+            foreach (MethodInfo m in target.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public))
+            {
+                if (m.Name != methodName)
+                {
+                    continue;
+                }
+                ParameterInfo[] parameters = m.GetParameters();
+                object[] args;
+                if (parameters.Length == 0 && argumentKind == 0)
+                {
+                    args = null;
+                }
+                else if (parameters.Length == 1 && argumentKind != 0)
+                {
+                    args = new[] { Argument() };
+                }
+                else if (parameters.Length == 1 && argumentKind == 0 && hasDynamic)
+                {
+                    args = new[] { dynamicArgument };
+                }
+                else
+                {
+                    continue;
+                }
+                try
+                {
+                    m.Invoke(target, args);
+                }
+                catch (TargetInvocationException e)
+                {
+                    Debug.LogException(e.InnerException ?? e);
+                }
+                return;
+            }
+            Debug.LogError("No method " + methodName + " on " + target.GetType().Name);
+        }
+
+        object Argument()
+        {
+            switch (argumentKind)
+            {
+                case 1: return intArgument;
+                case 2: return floatArgument;
+                case 3: return stringArgument;
+                case 4: return boolArgument;
+                default: return objectArgument;
+            }
+        }
+    }
+
+    [Serializable]
+    public abstract class UnityEventBase
+    {
+        [SerializeField]
+        List<PersistentCall> m_PersistentCalls = new List<PersistentCall>();
+
+        internal void AddPersistentCall(Object target, string method, object argument)
+        {
+            PersistentCall call = new PersistentCall { target = target, methodName = method };
+            if (argument is int i) { call.argumentKind = 1; call.intArgument = i; }
+            else if (argument is float f) { call.argumentKind = 2; call.floatArgument = f; }
+            else if (argument is string s) { call.argumentKind = 3; call.stringArgument = s; }
+            else if (argument is bool b) { call.argumentKind = 4; call.boolArgument = b; }
+            else if (argument is Object o) { call.argumentKind = 5; call.objectArgument = o; }
+            m_PersistentCalls.Add(call);
+        }
+
+        protected void InvokePersistent(object dynamicArgument, bool hasDynamic)
+        {
+            foreach (PersistentCall call in m_PersistentCalls.ToArray())
+            {
+                call.Invoke(dynamicArgument, hasDynamic);
+            }
+        }
+    }
+
+    [Serializable]
+    public class UnityEvent : UnityEventBase
+    {
+        readonly List<UnityAction> listeners = new List<UnityAction>();
+
+        public void AddListener(UnityAction call)
+        {
+            listeners.Add(call);
+        }
+
+        public void RemoveListener(UnityAction call)
+        {
+            listeners.Remove(call);
+        }
+
+        public void RemoveAllListeners()
+        {
+            listeners.Clear();
+        }
+
+        public void Invoke()
+        {
+            InvokePersistent(null, false);
+            foreach (UnityAction call in listeners.ToArray())
+            {
+                try
+                {
+                    call();
+                }
+                catch (Exception e)
+                {
+                    Debug.LogException(e);
+                }
+            }
+        }
+    }
+
+    [Serializable]
+    public abstract class UnityEvent<T0> : UnityEventBase
+    {
+        readonly List<UnityAction<T0>> listeners = new List<UnityAction<T0>>();
+
+        public void AddListener(UnityAction<T0> call)
+        {
+            listeners.Add(call);
+        }
+
+        public void RemoveListener(UnityAction<T0> call)
+        {
+            listeners.Remove(call);
+        }
+
+        public void Invoke(T0 arg0)
+        {
+            InvokePersistent(arg0, true);
+            foreach (UnityAction<T0> call in listeners.ToArray())
+            {
+                try
+                {
+                    call(arg0);
+                }
+                catch (Exception e)
+                {
+                    Debug.LogException(e);
+                }
+            }
+        }
+    }
+}
+
+namespace UnityEngine.EventSystems
+{
+    public class UIBehaviour : MonoBehaviour
+    {
+    }
+
+    public class EventSystem : UIBehaviour
+    {
+    }
+
+    public class BaseInputModule : UIBehaviour
+    {
+    }
+
+    public class StandaloneInputModule : BaseInputModule
+    {
+    }
+}
+
+namespace UnityEngine.UI
+{
+    using UnityEngine.Events;
+    using UnityEngine.EventSystems;
+
+    [RequireComponent(typeof(RectTransform))]
+    public class Graphic : UIBehaviour
+    {
+        public Color color = Color.white;
+
+        public RectTransform rectTransform
+        {
+            get { return (RectTransform)transform; }
+        }
+    }
+
+    public class MaskableGraphic : Graphic
+    {
+    }
+
+    public class Image : MaskableGraphic
+    {
+        public Sprite sprite;
+        [SerializeField]
+        float m_FillAmount = 1f;
+
+        public float fillAmount
+        {
+            get { return m_FillAmount; }
+            set { m_FillAmount = Mathf.Clamp01(value); }
+        }
+    }
+
+    public class Text : MaskableGraphic
+    {
+        public string text = "";
+        public Font font;
+        public int fontSize = 14;
+    }
+
+    public class Selectable : UIBehaviour
+    {
+        public bool interactable = true;
+        public Graphic targetGraphic;
+    }
+
+    public class Button : Selectable
+    {
+        [Serializable]
+        public class ButtonClickedEvent : UnityEvent
+        {
+        }
+
+        public ButtonClickedEvent onClick = new ButtonClickedEvent();
+    }
+
+    [RequireComponent(typeof(RectTransform))]
+    public class Slider : Selectable
+    {
+        [Serializable]
+        public class SliderEvent : UnityEvent<float>
+        {
+        }
+
+        public float minValue;
+        public float maxValue = 1f;
+        [SerializeField]
+        float m_Value;
+        public SliderEvent onValueChanged = new SliderEvent();
+
+        // Setting the value clamps it and, when it changes, tells the listeners.
+        public float value
+        {
+            get { return m_Value; }
+            set
+            {
+                float clamped = Mathf.Clamp(value, minValue, maxValue);
+                if (clamped != m_Value)
+                {
+                    m_Value = clamped;
+                    onValueChanged.Invoke(clamped);
+                }
+            }
+        }
+    }
+
+    [RequireComponent(typeof(RectTransform))]
+    public class ScrollRect : UIBehaviour
+    {
+        public RectTransform content;
+        public float horizontalNormalizedPosition;
+        public float verticalNormalizedPosition;
+    }
+
+    [RequireComponent(typeof(RectTransform))]
+    public class LayoutGroup : UIBehaviour
+    {
+        public TextAnchor childAlignment;
+    }
+
+    public class GridLayoutGroup : LayoutGroup
+    {
+        public int constraintCount = 2;
+        public Vector2 cellSize = new Vector2(100f, 100f);
+    }
+
+    public class BaseMeshEffect : UIBehaviour
+    {
+    }
+
+    public class Shadow : BaseMeshEffect
+    {
+        public Color effectColor = new Color(0f, 0f, 0f, 0.5f);
+    }
+
+    public class Outline : Shadow
+    {
+    }
+
+    public class GraphicRaycaster : UIBehaviour
+    {
+    }
+}
