@@ -8,6 +8,7 @@ using System.Reflection;
 using System.Runtime.CompilerServices;
 using UnityEngine;
 using UnityEngine.Events;
+using UnityEngine.EventSystems;
 using UnityEngine.UI;
 
 namespace UnityHost
@@ -204,6 +205,46 @@ namespace UnityHost
             }
             Debug.Log("click " + name);
             button.onClick.Invoke();
+            return true;
+        }
+
+        static GameObject pressed;
+
+        // Presses the pointer at a screen position, on the named object when one is given: its
+        // EventTrigger gets Pointer Down, and Pointer Up when the pointer is released.
+        public static void PointerDown(Vector2 position, string name = null)
+        {
+            Input.PressMouse(position);
+            pressed = name == null ? null : Find(name);
+            EventTrigger trigger = pressed ? pressed.GetComponent<EventTrigger>() : null;
+            if ((object)trigger != null)
+            {
+                trigger.pointerDown.Invoke();
+            }
+        }
+
+        public static void PointerUp(Vector2 position)
+        {
+            Input.ReleaseMouse(position);
+            EventTrigger trigger = pressed ? pressed.GetComponent<EventTrigger>() : null;
+            pressed = null;
+            if ((object)trigger != null)
+            {
+                trigger.pointerUp.Invoke();
+            }
+        }
+
+        // Drags an active, interactable slider to a value.
+        public static bool Slide(string name, float value)
+        {
+            GameObject go = Find(name);
+            Slider slider = go ? go.GetComponent<Slider>() : null;
+            if ((object)slider == null || !slider.interactable)
+            {
+                Debug.Log("slide " + name + ": no such slider on screen");
+                return false;
+            }
+            slider.value = value;
             return true;
         }
 

@@ -192,6 +192,14 @@ namespace UnityEngine.EventSystems
     public class StandaloneInputModule : BaseInputModule
     {
     }
+
+    // The pointer events an object answers (the inspector's Pointer Down and Pointer Up entries);
+    // the host sends them when it presses or releases the pointer on the object.
+    public class EventTrigger : UIBehaviour
+    {
+        public UnityEngine.Events.UnityEvent pointerDown = new UnityEngine.Events.UnityEvent();
+        public UnityEngine.Events.UnityEvent pointerUp = new UnityEngine.Events.UnityEvent();
+    }
 }
 
 namespace UnityEngine.UI

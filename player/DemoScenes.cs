@@ -1,0 +1,17 @@
+namespace GamePlayer
+{
+    public static class DemoScenes
+    {
+        public static void BuildTestAds()
+        {
+        }
+
+        public static void BuildAdman()
+        {
+        }
+
+        public static void BuildGecko()
+        {
+        }
+    }
+}

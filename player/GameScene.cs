@@ -1,0 +1,9 @@
+namespace GamePlayer
+{
+    public static class GameScene
+    {
+        public static void Build()
+        {
+        }
+    }
+}

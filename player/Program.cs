@@ -1,0 +1,133 @@
+using System;
+using System.Globalization;
+using UnityEngine;
+using UnityHost;
+
+namespace GamePlayer
+{
+    // The start: registers the scenes, loads Menu (or the scene named), then reads commands from
+    // standard input, one a line, and runs frames between them.
+    public static class Program
+    {
+        const string Help = "commands: click NAME [N] | axis NAME VALUE | button NAME | key KEY | keyup KEY | "
+            + "mouse down|move|up X Y [OBJECT] | touches [X Y DX DY ...] | slide NAME VALUE | "
+            + "orient portrait|landscape | wait SECONDS | scene NAME | show | quit";
+
+        public static void Main(string[] args)
+        {
+            Engine.Echo = true;
+            Session.Start(args.Length > 0 ? args[0] : "Menu");
+            string line;
+            while (!Engine.QuitRequested && (line = Console.ReadLine()) != null)
+            {
+                if (line.Trim().Length > 0 && !line.TrimStart().StartsWith("#"))
+                {
+                    Run(line);
+                }
+            }
+        }
+
+        public static void Run(string line)
+        {
+            string[] w = line.Split(new[] { ' ', '\t' }, StringSplitOptions.RemoveEmptyEntries);
+            Console.WriteLine("> " + line.Trim());
+            try
+            {
+                switch (w[0])
+                {
+                    case "click":
+                        Engine.Click(w[1], w.Length > 2 ? int.Parse(w[2]) : 0);
+                        break;
+                    case "axis":
+                        Input.SetAxis(w[1], Number(w[2]));
+                        break;
+                    case "button":
+                        Input.PressButton(w[1]);
+                        break;
+                    case "key":
+                        Input.PressKey(Enum.Parse<KeyCode>(w[1], true));
+                        break;
+                    case "keyup":
+                        Input.ReleaseKey(Enum.Parse<KeyCode>(w[1], true));
+                        break;
+                    case "mouse":
+                        Vector2 position = new Vector2(Number(w[2]), Number(w[3]));
+                        if (w[1] == "down")
+                        {
+                            Engine.PointerDown(position, w.Length > 4 ? w[4] : null);
+                        }
+                        else if (w[1] == "up")
+                        {
+                            Engine.PointerUp(position);
+                        }
+                        else
+                        {
+                            Input.mousePosition = position;
+                        }
+                        break;
+                    case "touches":
+                        Touch[] touches = new Touch[(w.Length - 1) / 4];
+                        for (int i = 0; i < touches.Length; i++)
+                        {
+                            touches[i].position = new Vector2(Number(w[1 + 4 * i]), Number(w[2 + 4 * i]));
+                            touches[i].deltaPosition = new Vector2(Number(w[3 + 4 * i]), Number(w[4 + 4 * i]));
+                        }
+                        Input.SetTouches(touches);
+                        break;
+                    case "slide":
+                        Engine.Slide(w[1], Number(w[2]));
+                        break;
+                    case "orient":
+                        Screen.orientation = w[1] == "landscape" ? ScreenOrientation.LandscapeLeft : ScreenOrientation.Portrait;
+                        break;
+                    case "wait":
+                        Engine.Run(Number(w[1]));
+                        return;
+                    case "scene":
+                        Engine.LoadScene(w[1]);
+                        break;
+                    case "show":
+                        foreach (string shown in Engine.Describe())
+                        {
+                            Console.WriteLine("  " + shown);
+                        }
+                        return;
+                    case "quit":
+                        Engine.QuitRequested = true;
+                        return;
+                    default:
+                        Console.WriteLine(Help);
+                        return;
+                }
+            }
+            catch (Exception e) when (e is IndexOutOfRangeException || e is FormatException || e is ArgumentException)
+            {
+                Console.WriteLine(Help);
+                return;
+            }
+            Engine.Frame();
+        }
+
+        static float Number(string text)
+        {
+            return float.Parse(text, CultureInfo.InvariantCulture);
+        }
+    }
+
+    public static class Session
+    {
+        // A fresh run: new prefs and clock, the scenes registered, the scene loaded and its first
+        // frame run.
+        public static void Start(string scene)
+        {
+            Engine.Reset();
+            Engine.RegisterScene("Menu", MenuScene.Build);
+            Engine.RegisterScene("Game", GameScene.Build);
+            Engine.RegisterScene("TestAds", DemoScenes.BuildTestAds);
+            Engine.RegisterScene("Adman", DemoScenes.BuildAdman);
+            Engine.RegisterScene("Gecko", DemoScenes.BuildGecko);
+            Engine.LoadScene(scene);
+            Engine.Frame();
+        }
+    }
+}
