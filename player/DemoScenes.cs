@@ -6,10 +6,6 @@ namespace GamePlayer
         {
         }
 
-        public static void BuildAdman()
-        {
-        }
-
         public static void BuildGecko()
         {
         }

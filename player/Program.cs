@@ -124,7 +124,7 @@ namespace GamePlayer
             Engine.RegisterScene("Menu", MenuScene.Build);
             Engine.RegisterScene("Game", GameScene.Build);
             Engine.RegisterScene("TestAds", DemoScenes.BuildTestAds);
-            Engine.RegisterScene("Adman", DemoScenes.BuildAdman);
+            Engine.RegisterScene("Adman", AdmanScene.Build);
             Engine.RegisterScene("Gecko", DemoScenes.BuildGecko);
             Engine.LoadScene(scene);
             Engine.Frame();

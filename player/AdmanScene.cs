@@ -1,0 +1,9 @@
+namespace GamePlayer
+{
+    public static class AdmanScene
+    {
+        public static void Build()
+        {
+        }
+    }
+}
