@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Globalization;
 using UnityEngine;
 using UnityHost;
@@ -91,6 +92,10 @@ namespace GamePlayer
                         {
                             Console.WriteLine("  " + shown);
                         }
+                        foreach (string shown in Status())
+                        {
+                            Console.WriteLine("  " + shown);
+                        }
                         return;
                     case "quit":
                         Engine.QuitRequested = true;
@@ -106,6 +111,20 @@ namespace GamePlayer
                 return;
             }
             Engine.Frame();
+        }
+
+        // What the bars and the camera show, which has no text on screen.
+        static IEnumerable<string> Status()
+        {
+            foreach (StatBar bar in UnityEngine.Object.FindObjectsOfType<StatBar>())
+            {
+                yield return bar.name + ": " + Mathf.Round(bar.FillAmount * 100f) + "%";
+            }
+            Player player = UnityEngine.Object.FindObjectOfType<Player>();
+            if (player)
+            {
+                yield return "Player at " + player.transform.position + " heading " + Mathf.Round(player.transform.eulerAngles.y) + ", camera at " + Camera.main.transform.position;
+            }
         }
 
         static float Number(string text)

@@ -110,7 +110,7 @@ public class AttackAbility : ActiveAbility
                                 }
                             }
 
-                            if (enemyAnimal.GetAbility<BossAbility>() != null)
+                            if (!playerAbility && enemyAnimal.GetAbility<BossAbility>() != null)
                             {
                                 LANRIDOR.GameManager.Instance.KillBoss();
                             }

@@ -26,10 +26,11 @@ public class PathFindAbility : PassiveAbility
     {
         base.Act();
 
+        // Without a target there is nowhere to go and nothing reached.
         if (target == null)
         {
             moveDirection = Vector3.zero;
-            targetReached = true;
+            targetReached = false;
             return;
         }
 
