@@ -79,6 +79,8 @@ namespace Adman
 		{
 			data = ad;
 			stat = new AdmanStat(parent, ad.stat);
+			// FetchingInfo came before the ad's links were known: its load hit goes now.
+			stat.Send(AdmanState.FetchingInfo);
 			BuildPlayer();
 			parent.StartCoroutine(Download());
 		}
@@ -123,6 +125,7 @@ namespace Adman
 
 		private void OnStateChanged(AdmanState state)
 		{
+			Debug.Log(Tag + ": " + state);
 			if (stat != null)
 				stat.Send(state);
 
