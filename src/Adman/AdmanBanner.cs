@@ -202,6 +202,9 @@ using System.Collections.Generic;
         /// </summary>
         protected void StartPlayProgressUpdater() {
 			
+			// A banner hidden by its close button has no items left: the polling ends with it.
+			if (!items.ContainsKey("rewind"))
+				return;
             if (source.time >= positionValue) {
                 var val = source.time;
                 if (!items["rewind"].activeSelf)
