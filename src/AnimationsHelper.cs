@@ -89,10 +89,10 @@ public class AnimationsHelper : MonoBehaviour {
   void ApplyAction (string _name) {
     for (int i = 0; i < actions.Length; i++) {
       if (actions[i].name == _name) {
-        actions[i].Act();
         if (PlayAnimation(actions[i])) {
           currentAction = actions[i];
         }
+        actions[i].Act();
         break;
       }
     }
