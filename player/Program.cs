@@ -124,6 +124,11 @@ namespace GamePlayer
             if (player)
             {
                 yield return "Player at " + player.transform.position + " heading " + Mathf.Round(player.transform.eulerAngles.y) + ", camera at " + Camera.main.transform.position;
+                yield return "Player animator: " + player.animator.Parameters();
+            }
+            foreach (GeckoCharactor gecko in UnityEngine.Object.FindObjectsOfType<GeckoCharactor>())
+            {
+                yield return gecko.name + " animator: " + gecko.GetComponentInChildren<Animator>().Parameters();
             }
         }
 

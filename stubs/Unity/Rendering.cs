@@ -419,6 +419,25 @@ namespace UnityEngine
             int count;
             return triggers.TryGetValue(name, out count) ? count : 0;
         }
+
+        // Host side: the parameters and how often each trigger was set, e.g. "Forward=1 Jump x2".
+        public string Parameters()
+        {
+            List<string> parts = new List<string>();
+            foreach (KeyValuePair<string, float> pair in floats)
+            {
+                parts.Add(pair.Key + "=" + pair.Value.ToString("0.##", System.Globalization.CultureInfo.InvariantCulture));
+            }
+            foreach (KeyValuePair<string, bool> pair in bools)
+            {
+                parts.Add(pair.Key + "=" + pair.Value);
+            }
+            foreach (KeyValuePair<string, int> pair in triggers)
+            {
+                parts.Add(pair.Key + " x" + pair.Value);
+            }
+            return string.Join(" ", parts);
+        }
     }
 
     public class AnimationClip : Object
