@@ -166,7 +166,11 @@ namespace GamePlayer
             eat.trigger = trigger;
             eat.eatSpeed = 2f;
             Ability<SleepAbility>(player, "Sleep").triggerCollider = trigger;
-            Ability<HowlAbility>(player, "Howl");
+            // Nothing activates the howl: its button stays usable and only its cooldown locks it.
+            HowlAbility howl = Ability<HowlAbility>(player, "Howl");
+            howl.disableAbilityItself = false;
+            howl.disableButtonOnDeactivate = false;
+            howl.changeInteractableValue = false;
             InvisibleAbility invisible = Ability<InvisibleAbility>(player, "Invisible");
             invisible.startModel = model.Find("Body").gameObject;
             invisible.materials = new[] { Paint("Invisible", new Color(1f, 1f, 1f, 0.2f)) };
