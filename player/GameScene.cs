@@ -161,7 +161,10 @@ namespace GamePlayer
             AttackAbility attack = Ability<AttackAbility>(player, "Attack");
             attack.trigger = trigger;
             attack.perLevelDamage = new[] { 10f, 15f, 20f, 25f, 30f, 35f };
-            Ability<SuperAttackAbility>(player, "SuperAttack").triggerCollider = trigger;
+            // The super attack turns itself on from its own Update, so it must keep running.
+            SuperAttackAbility superAttack = Ability<SuperAttackAbility>(player, "SuperAttack");
+            superAttack.triggerCollider = trigger;
+            superAttack.disableAbilityItself = false;
             EatAbility eat = Ability<EatAbility>(player, "Eat");
             eat.trigger = trigger;
             eat.eatSpeed = 2f;
@@ -279,7 +282,7 @@ namespace GamePlayer
             Food bush = Meat("BerryBush", null, new Color(0.6f, 0.1f, 0.4f), false);
             bush.infinite = true;
             bush.size = 3f;
-            bush.transform.localPosition = new Vector3(-4f, 0f, -4f);
+            bush.transform.localPosition = new Vector3(-2.5f, 0f, -2.5f);
 
             GamePrefabs gamePrefabs = Make.Add<GamePrefabs>("GamePrefabs", null);
             Food meat = Meat("Meat", prefabs, new Color(0.8f, 0.2f, 0.2f), false);
