@@ -183,6 +183,7 @@ namespace UnityHost
         // interactable, as through Unity's event system.
         public static bool Click(string name, int index = 0)
         {
+            RunStarts(); // the event system handles a click in a frame, after that frame's Starts
             List<Button> found = new List<Button>();
             foreach (GameObject go in objects)
             {
