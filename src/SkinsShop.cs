@@ -142,12 +142,12 @@ public class SkinsShop : MonoBehaviour
             }
         }
 
-        // All labels are reset on every call, and only the item at index is marked Selected.
+        // All labels are reset on every call, and only the selected skin's item is marked Selected.
         foreach (var s in skinsItems)
         {
             s.stateText.text = "Select";
         }
-        skinsItems[index].stateText.text = "Selected";
+        skinsItems[selectedSkin].stateText.text = "Selected";
         
     }
 }
