@@ -18,6 +18,7 @@ namespace GamePlayer
         const int IgnoreRaycast = 2;
 
         static readonly Dictionary<string, Material> materials = new Dictionary<string, Material>();
+        static GameObject ambientSound;
 
         public static void Build()
         {
@@ -399,6 +400,7 @@ namespace GamePlayer
             BuildMap(map, game);
             Make.Label("TutorialText", tutorial, "Move with the joystick, eat, sleep at a den");
             Make.Button("btnExitTutorial", tutorial, game, "ExitTutorial");
+            Make.Switch("btnHelp", hud, hud.gameObject, tutorial.gameObject);
             BuildShop(shop, game, ui, player);
 
             MissionManager missions = Make.Add<MissionManager>("MissionManager", null);
@@ -611,8 +613,15 @@ namespace GamePlayer
 
             WorldInit world = Make.Add<WorldInit>("WorldInit", null);
             world.prefabs = new[] { Make.Node("Clouds", prefabs) };
-            world.dontDestroyOnLoadPrefabs = new[] { Make.Node("AmbientSound", prefabs) };
-            world.dontDestroyOnLoadPrefabs[0].AddComponent<AudioSource>();
+            // An asset, the same object on every load (WorldInit spawns each such prefab once a run).
+            if (ambientSound == null)
+            {
+                GameObject assets = Engine.PrefabRoot("Assets");
+                Object.DontDestroyOnLoad(assets);
+                ambientSound = Make.Node("AmbientSound", assets.transform);
+                ambientSound.AddComponent<AudioSource>();
+            }
+            world.dontDestroyOnLoadPrefabs = new[] { ambientSound };
             world.randomSpawn = new[] { Make.Node("ForestA", prefabs), Make.Node("ForestB", prefabs) };
 
             Make.Add<AdsControl>("AdsControl", null);
