@@ -126,9 +126,53 @@ namespace GamePlayer
                 yield return "Player at " + player.transform.position + " heading " + Mathf.Round(player.transform.eulerAngles.y) + ", camera at " + Camera.main.transform.position;
                 yield return "Player animator: " + player.animator.Parameters();
             }
+            foreach (string shown in GameStatus(player))
+            {
+                yield return shown;
+            }
             foreach (GeckoCharactor gecko in UnityEngine.Object.FindObjectsOfType<GeckoCharactor>())
             {
                 yield return gecko.name + " animator: " + gecko.GetComponentInChildren<Animator>().Parameters();
+            }
+        }
+
+        // The Game scene's state, the levels the shop has set on the player's abilities, its skin,
+        // the mission, and the map's zoom and scroll when the map is open.
+        static IEnumerable<string> GameStatus(Player player)
+        {
+            LANRIDOR.GameManager game = UnityEngine.Object.FindObjectOfType<LANRIDOR.GameManager>();
+            if (!game || !player)
+            {
+                yield break;
+            }
+            yield return "State " + game.state + ", timeScale " + Time.timeScale + ", coins " + game.scores + " (saved " + PlayerPrefs.GetInt("scores")
+                + "), level " + PlayerPrefs.GetInt("levelCurrent") + " stars " + PlayerPrefs.GetInt("levelStars" + PlayerPrefs.GetInt("levelCurrent"))
+                + ", fade alpha " + UIController.Instance.fadeScreen.color.a;
+            List<string> levels = new List<string>();
+            foreach (AbilitiesShop shop in game.GetComponentsInChildren<AbilitiesShop>(true))
+            {
+                foreach (UpgradableAbility upgradable in shop.upgradableAbilities)
+                {
+                    Ability a = upgradable.ability;
+                    string effect = a is StatAbility stat ? " max " + stat.maxValue : a is AttackAbility attack ? " damage " + attack.damage
+                        : a is JumpAbility jump ? " x" + jump.jumpMultiplier : a is InvisibleAbility invisible ? " " + invisible.timeInvisible + " s" : "";
+                    levels.Add(a.GetType().Name + " L" + a.level + effect);
+                }
+            }
+            CustomizeAbillity skin = player.GetAbility<CustomizeAbillity>();
+            yield return "Abilities: " + string.Join(", ", levels) + "; skin " + skin.selected + " ("
+                + skin.startModel.GetComponentInChildren<Renderer>().sharedMaterial.name + ")";
+            Mission mission = UnityEngine.Object.FindObjectOfType<Mission>();
+            if (mission && MissionManager.Instance.missionMode)
+            {
+                yield return "Mission " + mission.name + ": task " + (mission.currentTask + 1) + " of " + mission.tasks.Count + " (" + mission.tasks[mission.currentTask].name
+                    + "), saved progress " + PlayerPrefs.GetInt("Mission_" + mission.name + "_progress");
+            }
+            PinchZoom zoom = UnityEngine.Object.FindObjectOfType<PinchZoom>();
+            if (zoom)
+            {
+                yield return "Map: zoom " + zoom.transform.localScale.x.ToString("0.00", CultureInfo.InvariantCulture) + ", scroll " + zoom.scrollRect.horizontalNormalizedPosition.ToString("0.00", CultureInfo.InvariantCulture)
+                    + ", marks " + game.mapMarksContainer.childCount;
             }
         }
 
