@@ -130,11 +130,13 @@ namespace GameTests
             Assert.Equal("1", Text("BossCount"));
             Assert.Equal(5, game.mapMarksContainer.childCount);
             PinchZoom zoom = Object.FindObjectOfType<PinchZoom>();
-            Input.SetTouches(new Touch { position = new Vector2(100, 100), deltaPosition = new Vector2(-10, 0) },
-                new Touch { position = new Vector2(300, 100), deltaPosition = new Vector2(10, 0) });
-            Engine.Run(0.1f);
+            Input.SetTouches(new Touch { position = new Vector2(100, 100), deltaPosition = new Vector2(-100, 0) },
+                new Touch { position = new Vector2(500, 100), deltaPosition = new Vector2(100, 0) });
+            Engine.Frame();
             Assert.False(zoom.scrollRect.enabled);
-            Assert.True(zoom.transform.localScale.x > 1f);
+            Assert.InRange(zoom.transform.localScale.x, 1.01f, 2f);
+            Engine.Run(1f);
+            Assert.Equal(zoom.maxZoom, zoom.transform.localScale.x);
             Input.SetTouches();
             Play.Click("btnMapRight");
             Engine.Run(0.2f);
@@ -211,8 +213,11 @@ namespace GameTests
             Engine.Run(4.1f);
             Assert.Equal(0f, Engine.Find("MissionName").GetComponent<Text>().color.a);
             Assert.Equal(4, Engine.Find("GamePrefabs/Food").transform.childCount);
+            Play.Click("btnMap");
+            Assert.Equal("Eat 1 times", Text("MapMissionName"));
+            Play.Click("btnCloseMap");
             Assert.Equal(new[] { "startgame", "missiontrigger1", "crosspromo" }, Logged(Ad));
-            Assert.Equal(new[] { "Mission {Mission=Eat 1 times}", "Mission {Mission=Eat 1 times}", "Mission complete {Mission complete=Eat 1 times}" }, Logged(Event));
+            Assert.Equal(new[] { "Mission {Mission=Eat 1 times}", "Mission {Mission=Eat 1 times}", "Mission complete {Mission complete=Eat 1 times}", "Open map", "Close map" }, Logged(Event));
 
             Play.Click("btnPause");
             Play.Click("btnRestart");
