@@ -589,11 +589,6 @@ namespace UnityHost
             return true;
         }
 
-        internal static bool SendMessage(MonoBehaviour mb, string name)
-        {
-            return Call(mb, name, null);
-        }
-
         internal static bool Broadcast(GameObject go, string name)
         {
             if (!go.activeInHierarchy)

@@ -23,10 +23,6 @@ public class JSONObject
     public List<JSONObject> list = new List<JSONObject>();
     public List<string> keys = new List<string>();
 
-    public JSONObject()
-    {
-    }
-
     // Text that is not JSON gives a NULL object.
     public JSONObject(string text)
     {

@@ -25,19 +25,9 @@ namespace UnityEngine
             get { return inFixedStep ? fixedDeltaTime : frameDelta; }
         }
 
-        public static float fixedTime
-        {
-            get { return (float)fixedTimeValue; }
-        }
-
         public static float unscaledDeltaTime { get; private set; }
 
         public static float realtimeSinceStartup
-        {
-            get { return (float)realtimeValue; }
-        }
-
-        public static float unscaledTime
         {
             get { return (float)realtimeValue; }
         }
@@ -70,10 +60,9 @@ namespace UnityEngine
     {
         static readonly Dictionary<string, float> axes = new Dictionary<string, float>();
         static readonly HashSet<string> buttonsDown = new HashSet<string>();
-        static readonly HashSet<KeyCode> keysHeld = new HashSet<KeyCode>();
         static readonly HashSet<KeyCode> keysDown = new HashSet<KeyCode>();
         static readonly HashSet<KeyCode> keysUp = new HashSet<KeyCode>();
-        static bool mouseHeld, mouseDown, mouseUp;
+        static bool mouseDown, mouseUp;
         static readonly List<Touch> touches = new List<Touch>();
         public static Vector3 mousePosition;
 
@@ -83,19 +72,9 @@ namespace UnityEngine
             return axes.TryGetValue(axisName, out value) ? value : 0f;
         }
 
-        public static float GetAxisRaw(string axisName)
-        {
-            return GetAxis(axisName);
-        }
-
         public static bool GetButtonDown(string buttonName)
         {
             return buttonsDown.Contains(buttonName);
-        }
-
-        public static bool GetKey(KeyCode key)
-        {
-            return keysHeld.Contains(key);
         }
 
         public static bool GetKeyDown(KeyCode key)
@@ -106,11 +85,6 @@ namespace UnityEngine
         public static bool GetKeyUp(KeyCode key)
         {
             return keysUp.Contains(key);
-        }
-
-        public static bool GetMouseButton(int button)
-        {
-            return button == 0 && mouseHeld;
         }
 
         public static bool GetMouseButtonDown(int button)
@@ -146,26 +120,23 @@ namespace UnityEngine
 
         public static void PressKey(KeyCode key)
         {
-            keysHeld.Add(key);
             keysDown.Add(key);
         }
 
         public static void ReleaseKey(KeyCode key)
         {
-            keysHeld.Remove(key);
             keysUp.Add(key);
         }
 
         public static void PressMouse(Vector2 position)
         {
             mousePosition = position;
-            mouseHeld = mouseDown = true;
+            mouseDown = true;
         }
 
         public static void ReleaseMouse(Vector2 position)
         {
             mousePosition = position;
-            mouseHeld = false;
             mouseUp = true;
         }
 
@@ -187,9 +158,7 @@ namespace UnityEngine
         {
             EndFrame();
             axes.Clear();
-            keysHeld.Clear();
             touches.Clear();
-            mouseHeld = false;
             mousePosition = Vector3.zero;
         }
     }
@@ -252,18 +221,9 @@ namespace UnityEngine
             values[key] = value;
         }
 
-        public static void DeleteKey(string key)
-        {
-            values.Remove(key);
-        }
-
         public static void DeleteAll()
         {
             values.Clear();
-        }
-
-        public static void Save()
-        {
         }
     }
 
@@ -300,11 +260,6 @@ namespace UnityEngine
             Engine.Write(message == null ? "Null" : message.ToString(), false);
         }
 
-        public static void LogWarning(object message)
-        {
-            Engine.Write("WARNING: " + message, false);
-        }
-
         public static void LogError(object message)
         {
             Engine.Write("ERROR: " + message, true);
@@ -318,10 +273,6 @@ namespace UnityEngine
         }
 
         public static void DrawRay(Vector3 start, Vector3 direction)
-        {
-        }
-
-        public static void DrawLine(Vector3 start, Vector3 end)
         {
         }
     }
@@ -342,19 +293,9 @@ namespace UnityEngine
             get { return false; }
         }
 
-        public static bool isPlaying
-        {
-            get { return true; }
-        }
-
         public static void LoadLevel(string name)
         {
             SceneManagement.SceneManager.LoadScene(name);
-        }
-
-        public static void LoadLevel(int index)
-        {
-            SceneManagement.SceneManager.LoadScene(index);
         }
 
         // No browser here: the address is printed.
@@ -455,11 +396,7 @@ namespace UnityEngine
         }
     }
 
-    public class YieldInstruction
-    {
-    }
-
-    public sealed class WaitForSeconds : YieldInstruction
+    public sealed class WaitForSeconds
     {
         internal readonly float seconds;
 
@@ -469,15 +406,15 @@ namespace UnityEngine
         }
     }
 
-    public sealed class WaitForFixedUpdate : YieldInstruction
+    public sealed class WaitForFixedUpdate
     {
     }
 
-    public sealed class WaitForEndOfFrame : YieldInstruction
+    public sealed class WaitForEndOfFrame
     {
     }
 
-    public sealed class Coroutine : YieldInstruction
+    public sealed class Coroutine
     {
         internal readonly MonoBehaviour owner;
         internal readonly IEnumerator routine;

@@ -20,11 +20,6 @@ namespace UnityEngine
             set { objectName = value; }
         }
 
-        public int GetInstanceID()
-        {
-            return id;
-        }
-
         // A destroyed object compares equal to null, as in Unity.
         public static bool operator ==(Object a, Object b)
         {
@@ -121,11 +116,6 @@ namespace UnityEngine
             return Engine.Clone(original, null, true, position, rotation);
         }
 
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object
-        {
-            return Engine.Clone(original, parent, true, position, rotation);
-        }
-
         // Assets (materials, textures) are copied member by member when instantiated.
         internal virtual Object CloneAsset()
         {
@@ -144,10 +134,6 @@ namespace UnityEngine
         public string tag = "Untagged";
         public int layer;
         public Transform transform { get; internal set; }
-
-        public GameObject() : this("New Game Object")
-        {
-        }
 
         public GameObject(string name)
         {
@@ -228,31 +214,6 @@ namespace UnityEngine
             return default(T);
         }
 
-        public Component GetComponent(Type type)
-        {
-            foreach (Component c in components)
-            {
-                if (type.IsInstanceOfType(c) && !c.destroyed)
-                {
-                    return c;
-                }
-            }
-            return null;
-        }
-
-        public T[] GetComponents<T>()
-        {
-            List<T> result = new List<T>();
-            foreach (Component c in components)
-            {
-                if (c is T found && !c.destroyed)
-                {
-                    result.Add(found);
-                }
-            }
-            return result.ToArray();
-        }
-
         public T GetComponentInChildren<T>()
         {
             return GetComponentInChildren<T>(false);
@@ -317,19 +278,6 @@ namespace UnityEngine
             }
         }
 
-        public void SendMessage(string methodName)
-        {
-            bool received = false;
-            foreach (Component c in components.ToArray())
-            {
-                received |= c is MonoBehaviour mb && Engine.SendMessage(mb, methodName);
-            }
-            if (!received)
-            {
-                Debug.LogError("SendMessage " + methodName + " has no receiver!");
-            }
-        }
-
         // Active objects only; a path such as "Canvas/PanelMain" names the object under its parents.
         public static GameObject Find(string name)
         {
@@ -380,16 +328,6 @@ namespace UnityEngine
             return owner.GetComponent<T>();
         }
 
-        public Component GetComponent(Type type)
-        {
-            return owner.GetComponent(type);
-        }
-
-        public T[] GetComponents<T>()
-        {
-            return owner.GetComponents<T>();
-        }
-
         public T GetComponentInChildren<T>()
         {
             return owner.GetComponentInChildren<T>(false);
@@ -408,21 +346,6 @@ namespace UnityEngine
         public T[] GetComponentsInChildren<T>(bool includeInactive)
         {
             return owner.GetComponentsInChildren<T>(includeInactive);
-        }
-
-        public T GetComponentInParent<T>()
-        {
-            return owner.GetComponentInParent<T>();
-        }
-
-        public void BroadcastMessage(string methodName)
-        {
-            owner.BroadcastMessage(methodName);
-        }
-
-        public void SendMessage(string methodName)
-        {
-            owner.SendMessage(methodName);
         }
     }
 
@@ -443,11 +366,6 @@ namespace UnityEngine
                 }
             }
         }
-
-        public bool isActiveAndEnabled
-        {
-            get { return m_Enabled && owner.activeInHierarchy; }
-        }
     }
 
     public class MonoBehaviour : Behaviour
@@ -464,11 +382,6 @@ namespace UnityEngine
         public void StopCoroutine(Coroutine routine)
         {
             Engine.StopCoroutine(routine);
-        }
-
-        public void StopAllCoroutines()
-        {
-            Engine.StopCoroutines(this);
         }
 
         public static void print(object message)
@@ -501,12 +414,6 @@ namespace UnityEngine
         {
             get { return localScaleValue; }
             set { localScaleValue = value; }
-        }
-
-        public Vector3 localEulerAngles
-        {
-            get { return localRotationValue.eulerAngles; }
-            set { localRotationValue = Quaternion.Euler(value); }
         }
 
         public Transform parent
@@ -651,19 +558,9 @@ namespace UnityEngine
             return new Vector3(Divide(p.x, localScaleValue.x), Divide(p.y, localScaleValue.y), Divide(p.z, localScaleValue.z));
         }
 
-        public Vector3 TransformDirection(Vector3 direction)
-        {
-            return rotation * direction;
-        }
-
         public Vector3 InverseTransformDirection(Vector3 direction)
         {
             return Quaternion.Inverse(rotation) * direction;
-        }
-
-        public void LookAt(Transform target)
-        {
-            LookAt(target.position, Vector3.up);
         }
 
         public void LookAt(Vector3 worldPosition)
@@ -684,16 +581,6 @@ namespace UnityEngine
         public void Rotate(Vector3 eulers)
         {
             localRotationValue = localRotationValue * Quaternion.Euler(eulers);
-        }
-
-        public void Rotate(float x, float y, float z)
-        {
-            Rotate(new Vector3(x, y, z));
-        }
-
-        public void Translate(Vector3 translation)
-        {
-            position += rotation * translation;
         }
     }
 

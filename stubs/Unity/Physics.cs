@@ -221,7 +221,6 @@ namespace UnityEngine
     public class Rigidbody : Component
     {
         public Vector3 velocity;
-        public Vector3 angularVelocity;
         public float mass = 1f;
         public bool isKinematic;
         public bool useGravity = true;
@@ -239,33 +238,16 @@ namespace UnityEngine
             float falloff = explosionRadius > 0f ? 1f - distance / explosionRadius : 1f;
             velocity += offset.normalized * (explosionForce * falloff / mass * Time.fixedDeltaTime);
         }
-
-        public void AddForce(Vector3 force)
-        {
-            velocity += force / mass * Time.fixedDeltaTime;
-        }
     }
 
     public class CharacterJoint : Component
     {
-        public Rigidbody connectedBody;
     }
 
     public class Collision
     {
         public Collider collider;
         public Rigidbody rigidbody;
-        public Vector3 relativeVelocity;
-
-        public GameObject gameObject
-        {
-            get { return collider.gameObject; }
-        }
-
-        public Transform transform
-        {
-            get { return collider.transform; }
-        }
     }
 
     public struct RaycastHit
@@ -274,21 +256,10 @@ namespace UnityEngine
         public Vector3 point;
         public Vector3 normal;
         public float distance;
-
-        public Transform transform
-        {
-            get { return collider.transform; }
-        }
-
-        public Rigidbody rigidbody
-        {
-            get { return collider.attachedRigidbody; }
-        }
     }
 
     public static class Physics
     {
-        public const int DefaultRaycastLayers = ~(1 << 2);
         public static bool queriesHitTriggers = true;
         internal static readonly List<Collider> colliders = new List<Collider>();
         internal static readonly HashSet<long> contacts = new HashSet<long>();
@@ -320,26 +291,11 @@ namespace UnityEngine
             return Cast(ray, 0f, out hitInfo, maxDistance, layerMask, HitsTriggers(queryTriggerInteraction));
         }
 
-        public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance, int layerMask)
-        {
-            return Cast(ray, 0f, out hitInfo, maxDistance, layerMask, queriesHitTriggers);
-        }
-
-        public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance)
-        {
-            return Cast(ray, 0f, out hitInfo, maxDistance, DefaultRaycastLayers, queriesHitTriggers);
-        }
-
         // Like Unity, a cast does not report colliders it starts inside.
         public static bool SphereCast(Ray ray, float radius, float maxDistance, int layerMask)
         {
             RaycastHit hit;
             return Cast(ray, radius, out hit, maxDistance, layerMask, queriesHitTriggers);
-        }
-
-        public static bool SphereCast(Ray ray, float radius, out RaycastHit hitInfo, float maxDistance, int layerMask)
-        {
-            return Cast(ray, radius, out hitInfo, maxDistance, layerMask, queriesHitTriggers);
         }
 
         static bool Cast(Ray ray, float radius, out RaycastHit hitInfo, float maxDistance, int layerMask, bool hitTriggers)

@@ -9,10 +9,6 @@ namespace UnityEngine
 {
     public class Shader : Object
     {
-        public static Shader Find(string name)
-        {
-            return new Shader { name = name };
-        }
     }
 
     public class Material : Object
@@ -55,17 +51,9 @@ namespace UnityEngine
     {
         [SerializeField]
         Material[] m_Materials = new Material[1];
-        [SerializeField]
-        bool m_Enabled = true;
         // The size of the mesh before scaling; the scene sets it since no meshes are loaded.
         public Vector3 meshSize = Vector3.one;
         bool ownsMaterials;
-
-        public bool enabled
-        {
-            get { return m_Enabled; }
-            set { m_Enabled = value; }
-        }
 
         public Bounds bounds
         {
@@ -87,12 +75,6 @@ namespace UnityEngine
                 return sharedMaterial;
             }
             set { SetFirst(value); }
-        }
-
-        public Material[] sharedMaterials
-        {
-            get { return (Material[])m_Materials.Clone(); }
-            set { m_Materials = (Material[])value.Clone(); }
         }
 
         public Material[] materials
@@ -260,11 +242,6 @@ namespace UnityEngine
         public int frequency { get; private set; }
         public int channels { get; private set; }
 
-        public int samples
-        {
-            get { return (int)(length * frequency); }
-        }
-
         public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream)
         {
             return new AudioClip { name = name, channels = channels, frequency = frequency, length = frequency > 0 ? (float)lengthSamples / frequency : 0f };
@@ -304,9 +281,6 @@ namespace UnityEngine
     public class AudioSource : Behaviour, ITick
     {
         public AudioClip clip;
-        public float volume = 1f;
-        public bool loop;
-        public bool playOnAwake = true;
         bool playing;
         float position;
         public int oneShots;
@@ -365,15 +339,8 @@ namespace UnityEngine
             position += Time.unscaledDeltaTime;
             if (position >= clip.length)
             {
-                if (loop)
-                {
-                    position -= clip.length;
-                }
-                else
-                {
-                    playing = false;
-                    position = 0f;
-                }
+                playing = false;
+                position = 0f;
             }
         }
     }
@@ -486,19 +453,9 @@ namespace UnityEngine
             }
         }
 
-        public bool isPlaying
-        {
-            get { return current != null; }
-        }
-
         public bool IsPlaying(string name)
         {
             return current != null && current.name == name;
-        }
-
-        public bool Play()
-        {
-            return (object)clip != null && Play(clip.name);
         }
 
         public bool Play(string name)
@@ -561,6 +518,5 @@ namespace UnityEngine
     {
         public RenderMode renderMode;
         public string sortingLayerName = "Default";
-        public int sortingOrder;
     }
 }

@@ -107,13 +107,6 @@ namespace Pathfinding
     }
 }
 
-namespace Pathfinding.Serialization
-{
-    public class SerializationPlaceholder
-    {
-    }
-}
-
 namespace Pathfinding.Serialization.JsonFx
 {
     public class JsonFxPlaceholder

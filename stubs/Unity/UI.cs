@@ -115,16 +115,6 @@ namespace UnityEngine.Events
             listeners.Add(call);
         }
 
-        public void RemoveListener(UnityAction call)
-        {
-            listeners.Remove(call);
-        }
-
-        public void RemoveAllListeners()
-        {
-            listeners.Clear();
-        }
-
         public void Invoke()
         {
             InvokePersistent(null, false);
@@ -145,57 +135,26 @@ namespace UnityEngine.Events
     [Serializable]
     public abstract class UnityEvent<T0> : UnityEventBase
     {
-        readonly List<UnityAction<T0>> listeners = new List<UnityAction<T0>>();
-
-        public void AddListener(UnityAction<T0> call)
-        {
-            listeners.Add(call);
-        }
-
-        public void RemoveListener(UnityAction<T0> call)
-        {
-            listeners.Remove(call);
-        }
-
         public void Invoke(T0 arg0)
         {
             InvokePersistent(arg0, true);
-            foreach (UnityAction<T0> call in listeners.ToArray())
-            {
-                try
-                {
-                    call(arg0);
-                }
-                catch (Exception e)
-                {
-                    Debug.LogException(e);
-                }
-            }
         }
     }
 }
 
 namespace UnityEngine.EventSystems
 {
-    public class UIBehaviour : MonoBehaviour
+    public class EventSystem : MonoBehaviour
     {
     }
 
-    public class EventSystem : UIBehaviour
-    {
-    }
-
-    public class BaseInputModule : UIBehaviour
-    {
-    }
-
-    public class StandaloneInputModule : BaseInputModule
+    public class StandaloneInputModule : MonoBehaviour
     {
     }
 
     // The pointer events an object answers (the inspector's Pointer Down and Pointer Up entries);
     // the host sends them when it presses or releases the pointer on the object.
-    public class EventTrigger : UIBehaviour
+    public class EventTrigger : MonoBehaviour
     {
         public UnityEngine.Events.UnityEvent pointerDown = new UnityEngine.Events.UnityEvent();
         public UnityEngine.Events.UnityEvent pointerUp = new UnityEngine.Events.UnityEvent();
@@ -205,10 +164,9 @@ namespace UnityEngine.EventSystems
 namespace UnityEngine.UI
 {
     using UnityEngine.Events;
-    using UnityEngine.EventSystems;
 
     [RequireComponent(typeof(RectTransform))]
-    public class Graphic : UIBehaviour
+    public class Graphic : MonoBehaviour
     {
         public Color color = Color.white;
 
@@ -218,11 +176,7 @@ namespace UnityEngine.UI
         }
     }
 
-    public class MaskableGraphic : Graphic
-    {
-    }
-
-    public class Image : MaskableGraphic
+    public class Image : Graphic
     {
         public Sprite sprite;
         [SerializeField]
@@ -235,14 +189,14 @@ namespace UnityEngine.UI
         }
     }
 
-    public class Text : MaskableGraphic
+    public class Text : Graphic
     {
         public string text = "";
         public Font font;
         public int fontSize = 14;
     }
 
-    public class Selectable : UIBehaviour
+    public class Selectable : MonoBehaviour
     {
         public bool interactable = true;
         public Graphic targetGraphic;
@@ -289,15 +243,14 @@ namespace UnityEngine.UI
     }
 
     [RequireComponent(typeof(RectTransform))]
-    public class ScrollRect : UIBehaviour
+    public class ScrollRect : MonoBehaviour
     {
         public RectTransform content;
         public float horizontalNormalizedPosition;
-        public float verticalNormalizedPosition;
     }
 
     [RequireComponent(typeof(RectTransform))]
-    public class LayoutGroup : UIBehaviour
+    public class LayoutGroup : MonoBehaviour
     {
         public TextAnchor childAlignment;
     }
@@ -305,23 +258,13 @@ namespace UnityEngine.UI
     public class GridLayoutGroup : LayoutGroup
     {
         public int constraintCount = 2;
-        public Vector2 cellSize = new Vector2(100f, 100f);
     }
 
-    public class BaseMeshEffect : UIBehaviour
+    public class Outline : MonoBehaviour
     {
     }
 
-    public class Shadow : BaseMeshEffect
-    {
-        public Color effectColor = new Color(0f, 0f, 0f, 0.5f);
-    }
-
-    public class Outline : Shadow
-    {
-    }
-
-    public class GraphicRaycaster : UIBehaviour
+    public class GraphicRaycaster : MonoBehaviour
     {
     }
 }

@@ -10,15 +10,9 @@ namespace UnityEngine
 {
     public class WWWForm
     {
-        internal readonly Dictionary<string, string> fields = new Dictionary<string, string>();
-
-        public void AddField(string fieldName, string value)
-        {
-            fields[fieldName] = value;
-        }
     }
 
-    public class WWW : IDisposable
+    public class WWW
     {
         static readonly Dictionary<string, HttpClient> clients = new Dictionary<string, HttpClient>();
         readonly Task<HttpResponseMessage> request;
@@ -38,7 +32,7 @@ namespace UnityEngine
             try
             {
                 HttpClient client = Client();
-                request = form == null ? client.GetAsync(url) : client.PostAsync(url, new FormUrlEncodedContent(form.fields));
+                request = form == null ? client.GetAsync(url) : client.PostAsync(url, new FormUrlEncodedContent(new Dictionary<string, string>()));
             }
             catch (Exception e)
             {
@@ -159,10 +153,6 @@ namespace UnityEngine
         public AudioClip GetAudioClip(bool threeD)
         {
             return AudioClip.FromWav(url, bytes);
-        }
-
-        public void Dispose()
-        {
         }
     }
 }
