@@ -1,4 +1,3 @@
-using System.Reflection;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
@@ -20,10 +19,10 @@ namespace GamePlayer
             TestAds test = Make.Add<TestAds>("TestAds", null);
             RectTransform loading = Make.Panel("LoadingPanel", canvas.transform);
             Make.Label("LoadingText", loading, "Loading...");
-            Set(test, "loadingPanel", loading.gameObject);
-            Set(test, "statusText", Make.Label("StatusText", canvas.transform));
-            Set(test, "charText", Make.Label("CharText", canvas.transform));
-            Set(test, "bookId", BookId);
+            Make.Set(test, "loadingPanel", loading.gameObject);
+            Make.Set(test, "statusText", Make.Label("StatusText", canvas.transform));
+            Make.Set(test, "charText", Make.Label("CharText", canvas.transform));
+            Make.Set(test, "bookId", BookId);
             Make.Button("btnUpdate", canvas.transform, test, "UpdateData");
             Make.Button("btnRestart", canvas.transform, test, "Restart");
         }
@@ -38,12 +37,6 @@ namespace GamePlayer
             Camera camera = Make.Add<Camera>("Main Camera", null);
             camera.tag = "MainCamera";
             camera.transform.position = new Vector3(0, 1, -3);
-        }
-
-        // As the inspector sets a private [SerializeField] field.
-        static void Set(Object target, string field, object value)
-        {
-            target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(target, value);
         }
     }
 }

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.Reflection;
 using LANRIDOR;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -344,15 +343,9 @@ namespace GamePlayer
             camera.transform.localPosition = new Vector3(0f, 4f, -7f);
             SmoothFollow follow = camera.gameObject.AddComponent<SmoothFollow>();
             follow.target = player.transform;
-            Set(follow, "positionDamping", 3f);
-            Set(follow, "rotationDamping", 3f);
+            Make.Set(follow, "positionDamping", 3f);
+            Make.Set(follow, "rotationDamping", 3f);
             return camera;
-        }
-
-        // What the inspector does for a private serialized field.
-        static void Set(object target, string field, object value)
-        {
-            target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).SetValue(target, value);
         }
 
         // ---- canvas -----------------------------------------------------------------------

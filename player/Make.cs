@@ -1,3 +1,4 @@
+using System.Reflection;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityHost;
@@ -5,7 +6,7 @@ using UnityHost;
 namespace GamePlayer
 {
     // Small helpers the scene builders share: a child with a component, a wired button, a label,
-    // a blank placeholder sprite (no art came with the scripts).
+    // a private serialized field set, a blank placeholder sprite (no art came with the scripts).
     static class Make
     {
         public static GameObject Node(string name, Transform parent, bool active = true)
@@ -63,6 +64,12 @@ namespace GamePlayer
             Button button = Button(name, parent, off, "SetActive", false);
             Wire(button, on, "SetActive", true);
             return button;
+        }
+
+        // What the inspector does for a private serialized field.
+        public static void Set(Object target, string field, object value)
+        {
+            target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(target, value);
         }
 
         public static Sprite Sprite(string name)
