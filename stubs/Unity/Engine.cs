@@ -567,6 +567,11 @@ namespace UnityHost
             return found;
         }
 
+        internal static bool HasMessage(MonoBehaviour mb, string name, Type argument)
+        {
+            return FindMessage(mb.GetType(), name, argument) != null;
+        }
+
         internal static bool Call(MonoBehaviour mb, string name, object argument)
         {
             MethodInfo m = FindMessage(mb.GetType(), name, argument == null ? null : argument.GetType());

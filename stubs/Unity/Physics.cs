@@ -410,7 +410,7 @@ namespace UnityEngine
         {
             foreach (Component c in go.components)
             {
-                if (c is MonoBehaviour && c.GetType().GetMethod("OnCollisionEnter", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic) != null)
+                if (c is MonoBehaviour mb && UnityHost.Engine.HasMessage(mb, "OnCollisionEnter", typeof(Collision)))
                 {
                     return true;
                 }
