@@ -41,6 +41,15 @@ namespace GameTests
             return food;
         }
 
+        // A female wolf before the player, recruited with the group button.
+        static Bot Recruit(Player player)
+        {
+            Bot female = Spawned("FemaleWolf", new Vector3(0f, 0f, 5f));
+            Before(player, female);
+            Play.Click("btnGetAlly");
+            return female;
+        }
+
         static GameObject Home()
         {
             return Object.FindObjectsOfType<Collider>().First(c => c.CompareTag("Home")).gameObject;
@@ -349,9 +358,7 @@ namespace GameTests
         public void AnAllyIsRecruitedUpToTheGroupCapFollowsAndComesBackNextLoad()
         {
             Player player = Start();
-            Bot female = Spawned("FemaleWolf", new Vector3(0f, 0f, 5f));
-            Before(player, female);
-            Play.Click("btnGetAlly");
+            Bot female = Recruit(player);
             Assert.True(female.GetAbility<AllyAbility>().isAlly);
             Assert.Equal(1, PlayerPrefs.GetInt("alliesCount"));
             Assert.Contains("[Flurry stand-in] event New ally", Engine.Log);
@@ -378,9 +385,7 @@ namespace GameTests
         public void AnAllyDefendsThePlayerFromAnAttacker()
         {
             Player player = Start();
-            Bot female = Spawned("FemaleWolf", new Vector3(0f, 0f, 5f));
-            Before(player, female);
-            Play.Click("btnGetAlly");
+            Bot female = Recruit(player);
             Bot wolf = Spawned("Wolf", new Vector3(2f, 0f, 8f));
 
             Engine.Run(8f);
@@ -390,9 +395,7 @@ namespace GameTests
 
         static MakeChildAbility Family(Player player)
         {
-            Bot female = Spawned("FemaleWolf", new Vector3(0f, 0f, 5f));
-            Before(player, female);
-            Play.Click("btnGetAlly");
+            Bot female = Recruit(player);
             Before(player, Home().GetComponent<Collider>());
             Play.Click("btnMakeChild");
             Engine.Run(8f);
