@@ -75,8 +75,8 @@ public class AdsControl : MonoBehaviour
     /// </summary>
     void Start()
     {
-        // The object survives scene loads, but playerHealth is read only once here, from the
-        // Player present at Start.
+        // The object survives scene loads; Update takes the next scene's Player's Health once
+        // this one is destroyed.
         DontDestroyOnLoad(gameObject);
 
         countWinLose = PlayerPrefs.GetInt("countWinLose", 0);
@@ -102,6 +102,10 @@ public class AdsControl : MonoBehaviour
         {
             if(!MissionManager.Instance.missionMode)
             {
+                if (playerHealth == null)
+                {
+                    playerHealth = Player.Instance.GetAbility<Health>();
+                }
                 // In free mode, an ad shows at most once every 150 s, and only if the player took
                 // no damage in the last 10 s.
                 if( (lastFreeModeAds + 150 < Time.realtimeSinceStartup) && (playerHealth.lastDamage + 10 < Time.realtimeSinceStartup) )

@@ -121,7 +121,7 @@ public class AllyAbility : PassiveAbility
 
     public void SetAlly(Animal animal)
     {
-        BotManager.Instance.bots.Remove(animal as Bot);
+        BotManager.Instance.bots.Remove(this.animal as Bot);
 
         peacefulAbility.AddDeactivator(this);
         
@@ -129,7 +129,7 @@ public class AllyAbility : PassiveAbility
 
         ally = animal;
 
-        animal.side = Animal.Side.Ally;
+        this.animal.side = Animal.Side.Ally;
 
         pathFindAbility.target = ally.transform;
 

@@ -130,6 +130,8 @@ public class GamePrefabs : MonoBehaviour {
         // Stepping back one keeps the index valid after RemoveAt; at -1 the next call resets it to
         // 0.
         checkIndex--;
+      } else {
+        checkIndex++;
       }
     }
 

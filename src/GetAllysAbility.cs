@@ -142,8 +142,8 @@ public class GetAllysAbility : ActiveAbility
         return false;
     }
     /// <summary>
-    /// Another candidate is picked only from activators that are AllyAbility components and not yet
-    /// allies.
+    /// Another candidate is picked from the activators whose Animal's AllyAbility is not yet an
+    /// ally.
     /// </summary>
     public override void UncheckItem(GameObject item)
     {
@@ -154,7 +154,7 @@ public class GetAllysAbility : ActiveAbility
 
             foreach(var activator in activators)
             {
-                var allyAbility = activator as AllyAbility;
+                var allyAbility = ((GameObject)activator).GetComponent<Animal>().GetAbility<AllyAbility>();
                 if (allyAbility != null && !allyAbility.isAlly)
                 {
                     ally = allyAbility;

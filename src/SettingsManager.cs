@@ -33,7 +33,7 @@ public class SettingsManager : MonoBehaviour {
 
   void LoadPlayerPrefs() {
     // Both volumes default to full when nothing has been saved yet.
-    soundVolume = PlayerPrefs.GetFloat("soundVolume", 1f);
+    soundVolume = PlayerPrefs.GetFloat("sound", 1f);
     musicVolume = PlayerPrefs.GetFloat("musicVolume", 1f);
 
     soundSlider.value = soundVolume;

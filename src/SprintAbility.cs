@@ -20,6 +20,8 @@ public class SprintAbility : PassiveAbility
 
 	private float startTime;
 
+	private bool sprinting;
+
 	/// <summary>
 	/// Вьювпорт камеры для отображения бега
 	/// </summary>
@@ -40,9 +42,9 @@ public class SprintAbility : PassiveAbility
 
 	public void Enable()
 	{
-		if (!active && endurance.Value > 0)
+		if (!sprinting && endurance.Value > 0)
 		{
-			active = true;
+			sprinting = true;
 			// Disable divides by the same entry that this multiplies by. If level changes while
 			// sprinting, the speed multiplier will not return to its old value.
 			moveAbility.speedMultiplyer *= perLevelSpeedMultipliers[level];
@@ -51,10 +53,10 @@ public class SprintAbility : PassiveAbility
 
 	public void Disable()
 	{
-		if (active)
+		if (sprinting)
 		{
 			moveAbility.speedMultiplyer /= perLevelSpeedMultipliers[level];
-			active = false;
+			sprinting = false;
 		}
    	}
 
@@ -65,7 +67,7 @@ public class SprintAbility : PassiveAbility
 		{
 			return;
 		}
-		if (active)
+		if (sprinting)
 		{
 			// Endurance drops per second, scaled by refreshTime. For example, 5 × 0.1 = 0.5 per
 			// tick.

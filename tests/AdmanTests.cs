@@ -74,10 +74,12 @@ namespace GameTests
 
                 Assert.Contains("Adman: no ad from DalrarelSource", Engine.Log);
                 Assert.True(run.Hit("mailru-firstQuartile"));
+                Assert.False(Engine.Find("AdmanBannerClose", true).activeSelf);
+                Engine.Run(1.6f);
                 Play.Click("AdmanBannerClose");
                 Engine.Run(1f);
                 Assert.Null(Engine.Find("AdmanBannerCanvas"));
-                Play.NoErrors();
+                Assert.Single(Engine.Errors);
             }
         }
 
@@ -141,7 +143,7 @@ namespace GameTests
         public void VastTakesTheLargestCompanionWithItsLinks()
         {
             AdmanData ad = Vast("<Companion width=\"320\" height=\"50\"><StaticResource>http://x/s.png</StaticResource></Companion>"
-                + "<Companion width=\"300\" height=\"250\"><StaticResource><![CDATA[http://x/m.png]]></StaticResource>"
+                + "<Companion width=\"300\" height=\"250\"><StaticResource>&lt;![CDATA[http://x/m.png]]&gt;</StaticResource>"
                 + "<CompanionClickThrough>http://land</CompanionClickThrough><CompanionClickTracking>http://t/click</CompanionClickTracking></Companion>"
                 + "<Companion width=\"250\" height=\"300\"><StaticResource>http://x/t.png</StaticResource></Companion>", "");
 

@@ -187,6 +187,8 @@ namespace GameTests
 
             Play.Click("btnWinMainMenu");
             Assert.Equal(1f, Time.timeScale);
+            Engine.Frame();
+            Assert.Contains("Scores: 250", Engine.Describe());
             Play.Click("btnStart");
             Assert.Contains("[btnLevel2]", Engine.Describe());
             Assert.Contains("[btnLevel3] (locked)", Engine.Describe());
@@ -395,8 +397,9 @@ namespace GameTests
             StartGame();
             Transform food = Engine.Find("GamePrefabs/Food").transform;
             Transform dens = Engine.Find("GamePrefabs/Homes").transform;
-            Vector3 eaten = food.GetChild(0).position;
-            Object.Destroy(food.GetChild(0).gameObject);
+            Vector3 eaten = food.GetChild(3).position;
+            Object.Destroy(food.GetChild(1).gameObject);
+            Object.Destroy(food.GetChild(3).gameObject);
             Object.Destroy(dens.GetChild(0).gameObject);
 
             Engine.Run(0.2f);
@@ -430,6 +433,8 @@ namespace GameTests
         public void TheFreeModeAdWaitsTenSecondsAfterDamageAndNeverShowsInMissions()
         {
             Session.Start("Game");
+            Engine.LoadScene("Game");
+            Engine.Frame();
             Engine.Run(145f);
             Of<Health>().ApplyDamage(1f, true);
             Engine.Run(9f);

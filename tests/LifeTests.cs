@@ -99,7 +99,6 @@ namespace GameTests
 
             Engine.Run(0.5f);
             Assert.Equal(0f, player.GetAbility<Endurance>().Value);
-            Assert.False(player.GetAbility<SprintAbility>().active);
             Assert.False(player.GetAbility<SprintAbility>().button.interactable);
             Assert.Equal(0.5f, move.speedMultiplyer);
 
@@ -136,6 +135,8 @@ namespace GameTests
 
             Play.Click("btnResurrect");
             Assert.Equal(100f, health.Value);
+            Engine.Run(1f);
+            Assert.Equal(60f, Camera.main.fieldOfView, 1);
             Assert.True(player.GetAbility<MoveAbility>().gameObject.activeSelf);
             Assert.Equal(GameManager.GameState.Game, GameManager.Instance.state);
         }
@@ -360,6 +361,7 @@ namespace GameTests
             Player player = Start();
             Bot female = Recruit(player);
             Assert.True(female.GetAbility<AllyAbility>().isAlly);
+            Assert.DoesNotContain(female, BotManager.Instance.bots);
             Assert.Equal(1, PlayerPrefs.GetInt("alliesCount"));
             Assert.Contains("[Flurry stand-in] event New ally", Engine.Log);
 
@@ -369,6 +371,10 @@ namespace GameTests
             Assert.False(second.GetAbility<AllyAbility>().isAlly);
             Assert.Equal("Upgrade your group ability in shop to get more animals!", GameManager.Instance.infoText.text);
             player.GetAbility<GetAllysAbility>().level = 1;
+            GameObject third = Object.Instantiate(GamePrefabs.Instance.allys[0], new Vector3(-1f, 0f, 5f), Quaternion.identity);
+            Engine.Run(0.1f);
+            third.transform.position = new Vector3(-20f, 0f, 0f);
+            Engine.Run(0.1f);
             Play.Click("btnGetAlly");
             Assert.True(second.GetAbility<AllyAbility>().isAlly);
 

@@ -15,7 +15,7 @@ namespace GameTests
             Session.Start("Menu");
 
             Assert.Equal(MenuScene.Levels, PlayerPrefs.GetInt("levelMax"));
-            Assert.Equal(1, PlayerPrefs.GetInt("sound"));
+            Assert.Equal(1f, PlayerPrefs.GetFloat("sound"));
             Assert.Equal(0, PlayerPrefs.GetInt("levelStars1"));
             Assert.Equal(-1, PlayerPrefs.GetInt("levelStars" + MenuScene.Levels));
             Assert.True(Engine.Find("PanelMain").activeInHierarchy);
@@ -75,6 +75,7 @@ namespace GameTests
             MenuManager menu = Object.FindObjectOfType<MenuManager>();
             Play.Click("btnOptions");
             Play.Click("btnSound");
+            Assert.Equal(1f, menu.soundSlider.value);
             Engine.Slide("SoundSlider", 0.6f);
 
             Play.Click("btnSound");
@@ -97,9 +98,14 @@ namespace GameTests
         {
             Session.Start("Menu");
             PlayerPrefs.SetFloat("musicVolume", 0.4f);
+            Play.Click("btnOptions");
+            Engine.Slide("SoundSlider", 0.7f);
+            Play.Click("btnOptionsBack");
             Engine.LoadScene("Menu");
+            Engine.Frame();
 
             Assert.Equal(0.4f, Engine.Find("MusicSlider", true).GetComponent<Slider>().value);
+            Assert.Equal(0.7f, Engine.Find("SoundSlider", true).GetComponent<Slider>().value);
         }
 
         [Fact]

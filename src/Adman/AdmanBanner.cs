@@ -202,9 +202,6 @@ using System.Collections.Generic;
         /// </summary>
         protected void StartPlayProgressUpdater() {
 			
-			// A banner hidden by its close button has no items left: the polling ends with it.
-			if (!items.ContainsKey("rewind"))
-				return;
             if (source.time >= positionValue) {
                 var val = source.time;
                 if (!items["rewind"].activeSelf)
@@ -212,7 +209,7 @@ using System.Collections.Generic;
 
 				if (data.settings.allowSkip) {
 					if (data.settings.skipTime != null && 
-						data.settings.skipTime >= Math.Floor(val) &&
+						Math.Floor(val) >= data.settings.skipTime &&
 						items.ContainsKey("close")) {
 						items["close"].SetActive(true);
 					}

@@ -186,7 +186,7 @@ namespace Adman
             int start = data.IndexOf("CDATA");
             if (start == -1) return data;
 
-            return data.Substring(start + 5, data.Length - 2);
+            return data.Substring(start + 6, data.IndexOf("]]>") - start - 6);
         }
 
         /// <summary>

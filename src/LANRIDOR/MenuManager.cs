@@ -111,13 +111,14 @@ namespace LANRIDOR
 
             if (!PlayerPrefs.HasKey("sound"))
             {
-                PlayerPrefs.SetInt("sound", 1);
+                PlayerPrefs.SetFloat("sound", 1f);
             }
 
             if (!PlayerPrefs.HasKey("scores"))
             {
                 PlayerPrefs.SetInt("scores", 0);
             }
+            scores = PlayerPrefs.GetInt("scores");
 
             if (!PlayerPrefs.HasKey("levelCurrent"))
             {
