@@ -17,7 +17,7 @@ namespace GamePlayer
         public static void Main(string[] args)
         {
             Engine.Echo = true;
-            Session.Start(args.Length > 0 ? args[0] : "Menu");
+            Session.Start(args.Length > 0 ? args[0] : "Menu", PrefsFile());
             string line;
             while (!Engine.QuitRequested && (line = Console.ReadLine()) != null)
             {
@@ -26,6 +26,19 @@ namespace GamePlayer
                     Run(line);
                 }
             }
+            Engine.SavePrefs();
+        }
+
+        // Where the prefs are kept between runs: the file GAME_PREFS names, or prefs.txt in an
+        // animal-life folder in the user's application-data folder.
+        static string PrefsFile()
+        {
+            string path = Environment.GetEnvironmentVariable("GAME_PREFS");
+            if (string.IsNullOrEmpty(path))
+            {
+                path = System.IO.Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "animal-life", "prefs.txt");
+            }
+            return path;
         }
 
         public static void Run(string line)
@@ -125,6 +138,16 @@ namespace GamePlayer
             {
                 yield return "Player at " + player.transform.position + " heading " + Mathf.Round(player.transform.eulerAngles.y) + ", camera at " + Camera.main.transform.position;
                 yield return "Player animator: " + player.animator.Parameters();
+                // The other animals within the bots' range, switched on or off.
+                foreach (GameObject go in Engine.Objects())
+                {
+                    Animal animal = go.GetComponent<Animal>();
+                    if (animal && animal != player && go.transform.root.gameObject.activeSelf
+                        && (go.transform.position - player.transform.position).magnitude <= BotManager.Instance.maxBotDistance)
+                    {
+                        yield return go.name + ": " + animal.side + " at " + go.transform.position + ", health " + animal.GetAbility<Health>().Value + (go.activeSelf ? ", enabled" : ", disabled");
+                    }
+                }
             }
             foreach (string shown in GameStatus(player))
             {
@@ -184,11 +207,16 @@ namespace GamePlayer
 
     public static class Session
     {
-        // A fresh run: new prefs and clock, the scenes registered, the scene loaded and its first
+        // A fresh run: new prefs and clock (the prefs read from prefsFile and kept there when one is
+        // named; in memory only otherwise), the scenes registered, the scene loaded and its first
         // frame run.
-        public static void Start(string scene)
+        public static void Start(string scene, string prefsFile = null)
         {
             Engine.Reset();
+            if (prefsFile != null)
+            {
+                Engine.UsePrefsFile(prefsFile);
+            }
             Engine.RegisterScene("Menu", MenuScene.Build);
             Engine.RegisterScene("Game", GameScene.Build);
             Engine.RegisterScene("TestAds", DemoScenes.BuildTestAds);

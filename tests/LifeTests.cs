@@ -59,7 +59,6 @@ namespace GameTests
         public void TheJoystickMovesAndTurnsThePlayerTheCameraFollowsSprintAndJumpSpendEndurance()
         {
             Player player = Start();
-            Vector3 camera = Camera.main.transform.position;
             Endurance endurance = player.GetAbility<Endurance>();
 
             Input.SetAxis("Vertical", 1f);
@@ -67,7 +66,7 @@ namespace GameTests
             Engine.Run(1f);
             Assert.InRange(player.transform.position.magnitude, 3.2f, 4.1f);
             Assert.InRange(player.transform.eulerAngles.y, 50f, 62f);
-            Assert.True((Camera.main.transform.position - player.transform.position).magnitude < (camera - player.transform.position).magnitude);
+            Assert.InRange(Vector3.Dot(player.transform.position - Camera.main.transform.position, player.transform.forward), 3f, 8f);
 
             Engine.PointerDown(Vector2.zero, "btnSprint");
             Engine.Run(1f);

@@ -136,5 +136,32 @@ namespace GameTests
             Assert.Contains("OpenURL " + MenuScene.GameUrl, Engine.Log);
             Assert.True(Engine.QuitRequested);
         }
+
+        [Fact]
+        public void ProgressSavedOnQuitIsReadBackByTheNextRun()
+        {
+            string file = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "prefs-" + System.Guid.NewGuid() + ".txt");
+            try
+            {
+                Session.Start("Menu", file);
+                Play.Click("btnStart");
+                Play.Click("btnLevel1");
+                GameManager.Instance.ScoresOnCurrentLevel = 250;
+                Play.Click("btnWin");
+                Play.Click("btnWinMainMenu");
+                Play.Click("btnQuit");
+
+                Session.Start("Menu", file);
+
+                Assert.Equal(250, PlayerPrefs.GetInt("scores"));
+                Play.Click("btnStart");
+                Assert.Contains("[btnLevel2]", Engine.Describe()); // open, not "(locked)"
+            }
+            finally
+            {
+                Engine.Reset();
+                System.IO.File.Delete(file);
+            }
+        }
     }
 }

@@ -32,6 +32,7 @@ namespace UnityHost
         static readonly Dictionary<string, MethodInfo> messages = new Dictionary<string, MethodInfo>();
         static int deferDepth;
         static int pendingScene = -1;
+        static string prefsFile;
 
         // ---- host calls -------------------------------------------------------------------
 
@@ -57,6 +58,7 @@ namespace UnityHost
             deferDepth = 0;
             pendingScene = -1;
             PlayerPrefs.DeleteAll();
+            prefsFile = null;
             Input.Reset();
             Time.Reset();
             UnityEngine.Random.InitState(seed);
@@ -66,6 +68,23 @@ namespace UnityHost
             Log.Clear();
             Errors.Clear();
             QuitRequested = false;
+        }
+
+        // The player keeps the prefs in a file between runs: after Reset, which leaves them in memory
+        // only (as the tests have them), this reads the file, if it is there, and names it for SavePrefs.
+        public static void UsePrefsFile(string path)
+        {
+            prefsFile = path;
+            PlayerPrefs.Load(path);
+        }
+
+        // Writes the prefs to the file UsePrefsFile named, if any: on Application.Quit and at the player's end.
+        public static void SavePrefs()
+        {
+            if (prefsFile != null)
+            {
+                PlayerPrefs.Save(prefsFile);
+            }
         }
 
         public static void RegisterScene(string name, Action build)

@@ -163,7 +163,8 @@ namespace UnityEngine
         }
     }
 
-    // Kept in memory for the run; they survive scene loads.
+    // Kept in memory for the run; they survive scene loads. The player also keeps them in a file
+    // between runs (Engine.UsePrefsFile, Engine.SavePrefs).
     public static class PlayerPrefs
     {
         static readonly Dictionary<string, object> values = new Dictionary<string, object>();
@@ -224,6 +225,44 @@ namespace UnityEngine
         public static void DeleteAll()
         {
             values.Clear();
+        }
+
+        // The file holds a line a key: its type (int, float or string), the key and the value,
+        // tab-separated, numbers in the invariant culture.
+        internal static void Load(string path)
+        {
+            if (!System.IO.File.Exists(path))
+            {
+                return;
+            }
+            foreach (string line in System.IO.File.ReadAllLines(path))
+            {
+                string[] parts = line.Split('\t', 3);
+                if (parts[0] == "int")
+                {
+                    values[parts[1]] = int.Parse(parts[2], System.Globalization.CultureInfo.InvariantCulture);
+                }
+                else if (parts[0] == "float")
+                {
+                    values[parts[1]] = float.Parse(parts[2], System.Globalization.CultureInfo.InvariantCulture);
+                }
+                else
+                {
+                    values[parts[1]] = parts[2];
+                }
+            }
+        }
+
+        internal static void Save(string path)
+        {
+            List<string> lines = new List<string>();
+            foreach (KeyValuePair<string, object> pair in values)
+            {
+                string type = pair.Value is int ? "int" : pair.Value is float ? "float" : "string";
+                lines.Add(type + "\t" + pair.Key + "\t" + Convert.ToString(pair.Value, System.Globalization.CultureInfo.InvariantCulture));
+            }
+            System.IO.Directory.CreateDirectory(System.IO.Path.GetDirectoryName(System.IO.Path.GetFullPath(path)));
+            System.IO.File.WriteAllLines(path, lines);
         }
     }
 
@@ -313,6 +352,7 @@ namespace UnityEngine
         public static void Quit()
         {
             Debug.Log("Application.Quit");
+            Engine.SavePrefs();
             Engine.QuitRequested = true;
         }
     }
