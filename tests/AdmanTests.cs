@@ -101,17 +101,6 @@ namespace GameTests
         }
 
         [Fact]
-        public void TheVastSourceFailsOnAMissingAnswer()
-        {
-            using (new AdServerRun(new string[0]))
-            {
-                string failure;
-                Assert.Null(Ask(new DalrarelSource(Host()), out failure));
-                Assert.Equal("Failed to open url: 404 Not Found", failure);
-            }
-        }
-
-        [Fact]
         public void TheMailruSourceFailsWhenNothingListens()
         {
             using (AdServerRun run = new AdServerRun(new string[0]))

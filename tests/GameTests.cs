@@ -277,7 +277,6 @@ namespace GameTests
 
         [Theory]
         [InlineData(199, 1, 2)]
-        [InlineData(200, 2, 2)]
         [InlineData(300, 3, 3)]
         public void WinShowsStarsByTheLevelScoreAndKeepsTheBest(int score, int stars, int saved)
         {

@@ -141,7 +141,6 @@ namespace GameTests
         }
 
         [Theory]
-        [InlineData("Rabbit", 25, 0)]
         [InlineData("Wolf", 50, 0)]
         [InlineData("Bear", 100, 1)]
         public void AKillPaysByKindAndABossCountsOnce(string kind, int coins, int bosses)

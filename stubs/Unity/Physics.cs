@@ -247,7 +247,6 @@ namespace UnityEngine
     public class Collision
     {
         public Collider collider;
-        public Rigidbody rigidbody;
     }
 
     public struct RaycastHit
@@ -260,7 +259,6 @@ namespace UnityEngine
 
     public static class Physics
     {
-        public static bool queriesHitTriggers = true;
         internal static readonly List<Collider> colliders = new List<Collider>();
         internal static readonly HashSet<long> contacts = new HashSet<long>();
         static readonly Dictionary<long, Collider[]> contactPairs = new Dictionary<long, Collider[]>();
@@ -283,7 +281,7 @@ namespace UnityEngine
 
         static bool HitsTriggers(QueryTriggerInteraction query)
         {
-            return query == QueryTriggerInteraction.Collide || (query == QueryTriggerInteraction.UseGlobal && queriesHitTriggers);
+            return query != QueryTriggerInteraction.Ignore; // Unity's queriesHitTriggers defaults to true
         }
 
         public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance, int layerMask, QueryTriggerInteraction queryTriggerInteraction)
@@ -295,7 +293,7 @@ namespace UnityEngine
         public static bool SphereCast(Ray ray, float radius, float maxDistance, int layerMask)
         {
             RaycastHit hit;
-            return Cast(ray, radius, out hit, maxDistance, layerMask, queriesHitTriggers);
+            return Cast(ray, radius, out hit, maxDistance, layerMask, true);
         }
 
         static bool Cast(Ray ray, float radius, out RaycastHit hitInfo, float maxDistance, int layerMask, bool hitTriggers)
@@ -324,7 +322,7 @@ namespace UnityEngine
         {
             List<RaycastHit> hits = new List<RaycastHit>();
             Vector3 d = direction.normalized;
-            foreach (Collider c in Candidates(layerMask, queriesHitTriggers))
+            foreach (Collider c in Candidates(layerMask, true))
             {
                 if (c.Distance(origin, radius) <= 0f)
                 {
@@ -429,7 +427,7 @@ namespace UnityEngine
                 {
                     continue;
                 }
-                object argument = trigger ? (object)other : new Collision { collider = other, rigidbody = other.attachedRigidbody };
+                object argument = trigger ? (object)other : new Collision { collider = other };
                 foreach (Component c in self.gameObject.components.ToArray())
                 {
                     if (c is MonoBehaviour mb && !mb.destroyed)

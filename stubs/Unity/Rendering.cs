@@ -14,19 +14,16 @@ namespace UnityEngine
     public class Material : Object
     {
         public Color color = Color.white;
-        public Shader shader;
         Dictionary<string, float> floats = new Dictionary<string, float>();
 
         public Material(Shader shader)
         {
-            this.shader = shader;
         }
 
         public Material(Material source)
         {
             name = source.name;
             color = source.color;
-            shader = source.shader;
             floats = new Dictionary<string, float>(source.floats);
         }
 
@@ -200,11 +197,10 @@ namespace UnityEngine
     {
         public Rect rect { get; private set; }
         public Texture2D texture { get; private set; }
-        public Vector2 pivot { get; private set; }
 
         public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot)
         {
-            return new Sprite { texture = texture, rect = rect, pivot = pivot, name = texture == null ? "" : texture.name };
+            return new Sprite { texture = texture, rect = rect, name = texture == null ? "" : texture.name };
         }
     }
 
@@ -239,12 +235,10 @@ namespace UnityEngine
     public class AudioClip : Object
     {
         public float length { get; private set; }
-        public int frequency { get; private set; }
-        public int channels { get; private set; }
 
         public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream)
         {
-            return new AudioClip { name = name, channels = channels, frequency = frequency, length = frequency > 0 ? (float)lengthSamples / frequency : 0f };
+            return new AudioClip { name = name, length = frequency > 0 ? (float)lengthSamples / frequency : 0f };
         }
 
         // Reads the length from a PCM WAV file's header; null when the data is not a WAV.
@@ -283,7 +277,6 @@ namespace UnityEngine
         public AudioClip clip;
         bool playing;
         float position;
-        public int oneShots;
 
         public bool isPlaying
         {
@@ -324,10 +317,6 @@ namespace UnityEngine
 
         public void PlayOneShot(AudioClip shot)
         {
-            if ((object)shot != null)
-            {
-                oneShots++;
-            }
         }
 
         void ITick.Tick()

@@ -215,30 +215,16 @@ namespace UnityEngine.UI
     [RequireComponent(typeof(RectTransform))]
     public class Slider : Selectable
     {
-        [Serializable]
-        public class SliderEvent : UnityEvent<float>
-        {
-        }
-
         public float minValue;
         public float maxValue = 1f;
         [SerializeField]
         float m_Value;
-        public SliderEvent onValueChanged = new SliderEvent();
 
-        // Setting the value clamps it and, when it changes, tells the listeners.
+        // Setting the value clamps it.
         public float value
         {
             get { return m_Value; }
-            set
-            {
-                float clamped = Mathf.Clamp(value, minValue, maxValue);
-                if (clamped != m_Value)
-                {
-                    m_Value = clamped;
-                    onValueChanged.Invoke(clamped);
-                }
-            }
+            set { m_Value = Mathf.Clamp(value, minValue, maxValue); }
         }
     }
 
