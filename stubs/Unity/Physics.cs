@@ -246,7 +246,6 @@ namespace UnityEngine
 
     public class Collision
     {
-        public Collider collider;
     }
 
     public struct RaycastHit
@@ -254,7 +253,6 @@ namespace UnityEngine
         public Collider collider;
         public Vector3 point;
         public Vector3 normal;
-        public float distance;
     }
 
     public static class Physics
@@ -311,13 +309,13 @@ namespace UnityEngine
                 if (distance >= 0f && distance <= maxDistance && distance < best)
                 {
                     best = distance;
-                    hitInfo = new RaycastHit { collider = c, distance = distance, normal = normal, point = ray.origin + ray.direction * distance - normal * radius };
+                    hitInfo = new RaycastHit { collider = c, normal = normal, point = ray.origin + ray.direction * distance - normal * radius };
                 }
             }
             return (object)hitInfo.collider != null;
         }
 
-        // Colliders the sphere overlaps at the start come back with distance 0 and point zero.
+        // Colliders the sphere overlaps at the start come back with point zero.
         public static RaycastHit[] SphereCastAll(Vector3 origin, float radius, Vector3 direction, float maxDistance, int layerMask)
         {
             List<RaycastHit> hits = new List<RaycastHit>();
@@ -326,14 +324,14 @@ namespace UnityEngine
             {
                 if (c.Distance(origin, radius) <= 0f)
                 {
-                    hits.Add(new RaycastHit { collider = c, normal = -d, point = Vector3.zero, distance = 0f });
+                    hits.Add(new RaycastHit { collider = c, normal = -d, point = Vector3.zero });
                     continue;
                 }
                 Vector3 normal = Vector3.zero;
                 float distance = d == Vector3.zero ? -1f : c.Cast(origin, d, radius, out normal);
                 if (distance >= 0f && distance <= maxDistance)
                 {
-                    hits.Add(new RaycastHit { collider = c, distance = distance, normal = normal, point = origin + d * distance - normal * radius });
+                    hits.Add(new RaycastHit { collider = c, normal = normal, point = origin + d * distance - normal * radius });
                 }
             }
             return hits.ToArray();
@@ -427,7 +425,7 @@ namespace UnityEngine
                 {
                     continue;
                 }
-                object argument = trigger ? (object)other : new Collision { collider = other };
+                object argument = trigger ? (object)other : new Collision();
                 foreach (Component c in self.gameObject.components.ToArray())
                 {
                     if (c is MonoBehaviour mb && !mb.destroyed)

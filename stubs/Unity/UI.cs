@@ -8,8 +8,6 @@ namespace UnityEngine.Events
 {
     public delegate void UnityAction();
 
-    public delegate void UnityAction<T0>(T0 arg0);
-
     // A listener set in the inspector: a target, a method name and one fixed argument.
     [Serializable]
     public class PersistentCall
@@ -23,7 +21,7 @@ namespace UnityEngine.Events
         public bool boolArgument;
         public Object objectArgument;
 
-        internal void Invoke(object dynamicArgument, bool hasDynamic)
+        internal void Invoke()
         {
             if (!target)
             {
@@ -44,10 +42,6 @@ namespace UnityEngine.Events
                 else if (parameters.Length == 1 && argumentKind != 0)
                 {
                     args = new[] { Argument() };
-                }
-                else if (parameters.Length == 1 && argumentKind == 0 && hasDynamic)
-                {
-                    args = new[] { dynamicArgument };
                 }
                 else
                 {
@@ -96,11 +90,11 @@ namespace UnityEngine.Events
             m_PersistentCalls.Add(call);
         }
 
-        protected void InvokePersistent(object dynamicArgument, bool hasDynamic)
+        protected void InvokePersistent()
         {
             foreach (PersistentCall call in m_PersistentCalls.ToArray())
             {
-                call.Invoke(dynamicArgument, hasDynamic);
+                call.Invoke();
             }
         }
     }
@@ -117,7 +111,7 @@ namespace UnityEngine.Events
 
         public void Invoke()
         {
-            InvokePersistent(null, false);
+            InvokePersistent();
             foreach (UnityAction call in listeners.ToArray())
             {
                 try
@@ -129,15 +123,6 @@ namespace UnityEngine.Events
                     Debug.LogException(e);
                 }
             }
-        }
-    }
-
-    [Serializable]
-    public abstract class UnityEvent<T0> : UnityEventBase
-    {
-        public void Invoke(T0 arg0)
-        {
-            InvokePersistent(arg0, true);
         }
     }
 }
