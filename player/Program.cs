@@ -17,6 +17,11 @@ namespace GamePlayer
         public static void Main(string[] args)
         {
             Engine.Echo = true;
+            // The Adman scene's app may follow its name: 2 gets the Mail.ru ad.
+            if (args.Length > 1)
+            {
+                AdmanScene.AppId = int.Parse(args[1]);
+            }
             Session.Start(args.Length > 0 ? args[0] : "Menu", PrefsFile());
             string line;
             while (!Engine.QuitRequested && (line = Console.ReadLine()) != null)

@@ -132,7 +132,7 @@ namespace GameTests
         public void VastTakesTheLargestCompanionWithItsLinks()
         {
             AdmanData ad = Vast("<Companion width=\"320\" height=\"50\"><StaticResource>http://x/s.png</StaticResource></Companion>"
-                + "<Companion width=\"300\" height=\"250\"><StaticResource>&lt;![CDATA[http://x/m.png]]&gt;</StaticResource>"
+                + "<Companion width=\"300\" height=\"250\"><StaticResource><![CDATA[http://x/m.png]]></StaticResource>"
                 + "<CompanionClickThrough>http://land</CompanionClickThrough><CompanionClickTracking>http://t/click</CompanionClickTracking></Companion>"
                 + "<Companion width=\"250\" height=\"300\"><StaticResource>http://x/t.png</StaticResource></Companion>", "");
 
