@@ -342,9 +342,7 @@ namespace GamePlayer
             camera.gameObject.AddComponent<AudioListener>();
             camera.transform.localPosition = new Vector3(0f, 4f, -7f);
             SmoothFollow follow = camera.gameObject.AddComponent<SmoothFollow>();
-            // As in a Unity scene, the camera follows a point of the player's placed where it starts.
-            follow.target = Make.Node("CameraTarget", player.transform).transform;
-            follow.target.localPosition = camera.transform.localPosition;
+            follow.target = player.transform;
             Make.Set(follow, "positionDamping", 3f);
             Make.Set(follow, "rotationDamping", 3f);
             return camera;

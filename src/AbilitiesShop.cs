@@ -106,6 +106,10 @@ public class AbilitiesShop : MonoBehaviour
 				// Unbought abilities stay blocked by the shop as a deactivator.
 				buyable.ability.AddDeactivator(this);
 			}
+			else
+			{
+				buyable.ability.RemoveDeactivator(this);
+			}
 		}
 	}
 

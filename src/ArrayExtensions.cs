@@ -19,9 +19,9 @@ public static class ArrayExtensions {
   public static T[] RandomArray<T>(this T[] array, int count) {
     T[] result = new T[count];
     for (int i = 0; i < count; i++) {
-      // Distinct picks are made only when count is below the array length; otherwise repeats are
-      // allowed so the loop cannot run forever.
-      if (count < array.Length) {
+      // Distinct picks are made only when count is below the number of distinct values; otherwise
+      // repeats are allowed so the loop cannot run forever.
+      if (count < new HashSet<T>(array).Count) {
         T random = array.RandomItem();
         while (result.Contains(random)) {
           random = array.RandomItem();
@@ -38,7 +38,7 @@ public static class ArrayExtensions {
   public static T[] RandomArray<T>(this T[] array, int count, bool canRepeat) {
     T[] result = new T[count];
     for (int i = 0; i < count; i++) {
-      if (count < array.Length) {
+      if (count < new HashSet<T>(array).Count) {
         T random = array.RandomItem();
         if (!canRepeat) {
           while (result.Contains(random)) {

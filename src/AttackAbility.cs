@@ -134,7 +134,7 @@ public class AttackAbility : ActiveAbility
 
         if (endurance != null)
         {
-            endurance.Change(-5f);
+            endurance.Change(-enduranceCost);
         }
     }
 

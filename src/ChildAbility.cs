@@ -27,9 +27,17 @@ public class ChildAbility : PassiveAbility
     private Health healthAbility;
 
     public float childsBirthTime;
+
+    private bool started;
     
     protected override void Start()
     {
+        // ForceStart may run this before Unity does; the setup is done once.
+        if (started)
+        {
+            return;
+        }
+        started = true;
         base.Start();
 
         pathFindAbility = GetAbility<PathFindAbility>();
@@ -75,6 +83,12 @@ public class ChildAbility : PassiveAbility
     {
         base.Act();
 
+        // A child without a home has nowhere to run to.
+        if (runTargetTransform == null || home == null)
+        {
+            return;
+        }
+
         float randX = Random.Range(-1f, 1f) * eatFoodRadius;
         float randZ = Random.Range(-1f, 1f) * eatFoodRadius;
 
@@ -85,6 +99,10 @@ public class ChildAbility : PassiveAbility
     protected override void OnDestroy()
     {
         base.OnDestroy();
+        if (runTargetTransform != null)
+        {
+            Destroy(runTargetTransform.gameObject);
+        }
     }
 
     public void ShowByEggs()

@@ -121,11 +121,14 @@ public class GamePrefabs : MonoBehaviour {
 
       if (spawned[checkIndex].go == null) {
         // The respawn picks a free point before the destroyed item's point is handed back, so it
-        // never lands on that same point.
+        // lands on that same point only when no other point is free.
+        bool noFreePoint = usefulPoints.Count == 0;
         if (keepCount) {
-          SpawnItem(usefulPoints.RandomItem());
+          SpawnItem(noFreePoint ? spawned[checkIndex].point : usefulPoints.RandomItem());
         }
-        usefulPoints.Add(spawned[checkIndex].point);
+        if (!keepCount || !noFreePoint) {
+          usefulPoints.Add(spawned[checkIndex].point);
+        }
         spawned.RemoveAt(checkIndex);
         // Stepping back one keeps the index valid after RemoveAt; at -1 the next call resets it to
         // 0.

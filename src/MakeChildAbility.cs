@@ -72,7 +72,8 @@ public class MakeChildAbility : ActiveAbility
         // is where the female is placed and the egg appears.
         home = (activators[0] as GameObject).transform;
 
-        AllyAbility randomAlly = getAllysAbility.allies.RandomItem();
+        // Only allies that CheckItem would take as a mother: active, and not a child.
+        AllyAbility randomAlly = getAllysAbility.allies.FindAll(ally => ally.gameObject.activeSelf && ally.GetAbility<ChildAbility>() == null).RandomItem();
         if (randomAlly == null || home == null)
         {
             ClearActivators();
@@ -175,9 +176,9 @@ public class MakeChildAbility : ActiveAbility
         }
 
         UIController.Instance.FadeTo(new Color(0, 0, 0, 0), 1f);
-        // Random.Range with ints excludes the maximum, so childsPerBirth = 3 gives 1 or 2, and the
-        // loop makes 2 or 3 children. With childsPerBirth = 1 it always returns 1.
-        int childsCount = Random.Range(1, childsPerBirth);
+        // Random.Range with ints excludes the maximum, so childsPerBirth = 3 gives 0 to 2, and the
+        // loop makes 1 to 3 children. With childsPerBirth = 1 it always returns 0.
+        int childsCount = Random.Range(0, childsPerBirth);
         for (int i = 0; i < childsCount + 1; i++)
             MakeChild(female); 
         if (female != null)

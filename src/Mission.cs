@@ -38,13 +38,13 @@ public class Mission : MonoBehaviour {
 			
 			currentTask = PlayerPrefs.GetInt("Mission_"+name+"_progress");
 			// When saved progress has run past the list, there is a 20% chance to restart at task
-			// 1; otherwise tasks are appended until the index is valid.
+			// 1 (task 0 when there is only one); otherwise tasks are appended until the index is valid.
 			if(currentTask>=tasks.Count)
 			{
 				if(Random.value<0.2f)
 				{
-					currentTask = 1;
-					PlayerPrefs.SetInt("Mission_"+name+"_progress", 1);
+					currentTask = tasks.Count > 1 ? 1 : 0;
+					PlayerPrefs.SetInt("Mission_"+name+"_progress", currentTask);
 				}
 				else
 					while(currentTask>=tasks.Count)

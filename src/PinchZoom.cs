@@ -4,8 +4,8 @@ using UnityEngine.UI;
 public class PinchZoom : MonoBehaviour {
   public float perspectiveZoomSpeed = 0.5f;        // The rate of change of the field of view in perspective mode.
   public float orthoZoomSpeed = 0.5f;        // The rate of change of the orthographic size in orthographic mode.
-  public float minZoom = 7f;
-  public float maxZoom = 1f;
+  public float minZoom = 1f;
+  public float maxZoom = 7f;
 
   public float screenScale;
 
@@ -48,7 +48,7 @@ public class PinchZoom : MonoBehaviour {
 
       transform.localScale -= Vector3.one * deltaMagnitudeDiff * orthoZoomSpeed / screenScale;
 
-      // maxZoom is the smaller number, so clamping above it limits zooming in and clamping below
+      // maxZoom is the larger scale, so clamping above it limits zooming in and clamping below
       // minZoom limits zooming out.
       if (transform.localScale.x > maxZoom) {
         transform.localScale = Vector3.one * maxZoom;

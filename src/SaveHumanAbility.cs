@@ -63,6 +63,10 @@ public class SaveHumanAbility : ActiveAbility
 
 	private void Save()
 	{
+		if (humans.Count == 0)
+		{
+			return;
+		}
 		Destroy(humans[0].gameObject);
 		humans.RemoveAt(0);
 	}
@@ -82,7 +86,7 @@ public class SaveHumanAbility : ActiveAbility
 		{
 			yield return 0;
 		}
-		// Removes the oldest human still in range, the first entry in the list.
+		// Removes the oldest human still in range, the first entry in the list, if one is left.
 		Save(); 
 		foreach (var ability in animal.abilities)
 		{

@@ -9,7 +9,6 @@ public class SettingsManager : MonoBehaviour {
     get {
       if (instance == null) {
         instance = FindObjectOfType<SettingsManager>();
-        instance = null;
       }
       return instance;
     }

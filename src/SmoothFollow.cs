@@ -27,10 +27,10 @@ public class SmoothFollow : MonoBehaviour {
       Debug.LogError("There is no target!");
       return;
     }
-    var wantedPosition = Vector3.Lerp(transform.position, target.position, Time.deltaTime * positionDamping);
+    var wantedPosition = Vector3.Lerp(transform.position, target.TransformPoint(offset), Time.deltaTime * positionDamping);
     // Height follows at 0.3 of the damping, so vertical motion is smoothed more than horizontal.
-    wantedPosition.y = Mathf.Lerp(transform.position.y, target.position.y, Time.deltaTime * positionDamping*0.3f); 
+    wantedPosition.y = Mathf.Lerp(transform.position.y, target.TransformPoint(offset).y, Time.deltaTime * positionDamping*0.3f); 
     transform.position = wantedPosition;
-    transform.rotation = Quaternion.Lerp(transform.rotation, target.rotation, Time.deltaTime * rotationDamping); ;
+    transform.rotation = Quaternion.Lerp(transform.rotation, Quaternion.Euler(target.eulerAngles - rotationOffset), Time.deltaTime * rotationDamping); ;
   }
 }

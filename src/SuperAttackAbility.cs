@@ -49,8 +49,8 @@ public class SuperAttackAbility : ActiveAbility
 			{
 				if(gameObject == null)
 				{
-					// A null entry ends the whole loop, so colliders after it take no damage.
-					return;
+					// A destroyed entry is skipped; the colliders after it still take damage.
+					continue;
 				}
 				var ally = gameObject.GetComponent<Animal>();
 

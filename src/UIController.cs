@@ -64,6 +64,7 @@ public class UIController : MonoBehaviour
 		{
 			StopCoroutine(progressBarCoroutine);
 		}
+		progressBarIcon.sprite = sprite;
 		if(targetValue > 1)
 		{
 			targetValue = 1;

@@ -420,7 +420,7 @@ namespace GameTests
             Player player = Start();
             MakeChildAbility family = Family(player);
             ChildAbility[] young = Object.FindObjectsOfType<ChildAbility>();
-            Assert.Equal(2, young.Length);
+            Assert.Single(young);
             Assert.False(young[0].startModel.activeSelf);
             Assert.Equal(100, PlayerPrefs.GetInt("scores"));
             Assert.Contains("[Flurry stand-in] event Chidren born", Engine.Log);
@@ -435,18 +435,18 @@ namespace GameTests
             Feed(player);
             Feed(player);
             Assert.Equal(0, family.feedTimes);
-            Assert.Equal(2, PlayerPrefs.GetInt("grownChildsCount"));
-            Assert.Equal(young[1].animal.transform.position.ToString(), PlayerPrefs.GetString("grownChild_1"));
+            Assert.Equal(1, PlayerPrefs.GetInt("grownChildsCount"));
+            Assert.Equal(young[0].animal.transform.position.ToString(), PlayerPrefs.GetString("grownChild_0"));
             Assert.Equal(Vector3.one * 2f, young[0].animal.transform.localScale);
 
             Engine.LoadScene("Game");
             Engine.Run(0.5f);
             Bot[] grown = Object.FindObjectsOfType<Bot>().Where(b => b.name == "Cub(Clone)" && b.transform.localScale == Vector3.one * 2f).ToArray();
-            Assert.Equal(2, grown.Length);
+            Assert.Single(grown);
             Before(Player.Instance, grown[0]);
             Play.Click("btnGetAlly");
             Assert.Contains("[Flurry stand-in] event Child is in group", Engine.Log);
-            Assert.Equal(1, PlayerPrefs.GetInt("grownChildsCount"));
+            Assert.Equal(0, PlayerPrefs.GetInt("grownChildsCount"));
         }
 
         [Fact]

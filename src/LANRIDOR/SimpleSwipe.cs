@@ -35,6 +35,7 @@ namespace LANRIDOR{
 				// Releasing clears the deltas and disables tracking.
 				if(Input.GetMouseButtonUp(0)){
 					isOn = false;
+					b = false;
 					dy = 0;
 					dx = 0;
 				}
