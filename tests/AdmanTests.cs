@@ -1,5 +1,7 @@
 using System;
+using System.Globalization;
 using System.IO;
+using System.Xml;
 using Adman;
 using AdServer;
 using GamePlayer;
@@ -30,6 +32,7 @@ namespace GameTests
                 }
                 Assert.NotNull(Engine.Find("AdmanBannerClose", true));
                 AudioSource sound = Engine.Find("AdmanAudioSource").GetComponent<AudioSource>();
+                Texture2D dimming = Engine.Find("AdmanBackgroundTexture").GetComponent<UnityEngine.UI.Image>().sprite.texture;
 
                 Play.Click("AdmanBannerAction");
                 float paused = sound.time;
@@ -48,9 +51,10 @@ namespace GameTests
                 Engine.Run(5f);
                 Assert.Contains("Adman: PlaybackCompleted", Engine.Log);
                 Assert.Null(Engine.Find("AdmanBannerCanvas"));
+                Assert.True(dimming == null);
                 foreach (string hit in new[] { "impression", "firstQuartile", "midpoint", "thirdQuartile", "pause", "resume", "rewind", "completed" })
                 {
-                    Assert.True(run.Hit(hit), hit);
+                    Assert.True(run.Hits(hit) == 1, hit);
                 }
                 Play.NoErrors();
             }
@@ -73,7 +77,7 @@ namespace GameTests
                 Engine.Run(1.2f);
 
                 Assert.Contains("Adman: no ad from DalrarelSource", Engine.Log);
-                Assert.True(run.Hit("mailru-firstQuartile"));
+                Assert.Equal(1, run.Hits("mailru-firstQuartile"));
                 Assert.False(Engine.Find("AdmanBannerClose", true).activeSelf);
                 Engine.Run(1.6f);
                 Play.Click("AdmanBannerClose");
@@ -125,7 +129,7 @@ namespace GameTests
             Assert.Equal("Visit the stand-in advertiser", ad.adText);
             Assert.Equal("standin-creative-1", ad.bannerId);
             Assert.True(ad.settings.allowSkip);
-            Assert.Null(ad.settings.skipTime);
+            Assert.Equal(2.0, ad.settings.skipTime);
         }
 
         [Fact]
@@ -142,13 +146,33 @@ namespace GameTests
         }
 
         [Fact]
-        public void VastSkipTimeComesFromSkipTime2WithColonsAsDotsButNotFromTheLastExtension()
+        public void VastReadsEveryExtensionAndASkipTimeWithColonsAsDotsOnlyWhereSkipTimeAllowsIt()
         {
-            AdmanData ad = Vast("", "<Extension type=\"skipTime2\">1:30</Extension><Extension type=\"x\">y</Extension>");
-            Assert.False(ad.settings.allowSkip);
+            AdmanData ad = Vast("", "<Extension type=\"skipTime\">1:30</Extension><Extension type=\"linkTxt\">Go</Extension>");
+            Assert.True(ad.settings.allowSkip);
             Assert.Equal(1.3, ad.settings.skipTime);
+            Assert.Equal("Go", ad.adText);
 
-            Assert.Null(Vast("", "<Extension type=\"skipTime2\">1:30</Extension>").settings.skipTime);
+            ad = Vast("", "<Extension type=\"skipTime2\">1:30</Extension>");
+            Assert.False(ad.settings.allowSkip);
+            Assert.Null(ad.settings.skipTime);
+        }
+
+        [Fact]
+        public void VastDurationCountsHoursAndMinutesWhateverTheLocale()
+        {
+            XmlDocument doc = new XmlDocument();
+            doc.LoadXml("<Duration>01:02:03.5</Duration>");
+            CultureInfo culture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                Assert.Equal(3723.5f, VastXml.GetDuration(doc.DocumentElement));
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = culture;
+            }
         }
 
         [Theory]
@@ -281,9 +305,9 @@ namespace GameTests
             Environment.SetEnvironmentVariable("http_proxy", "http://127.0.0.1:" + Server.Port);
         }
 
-        public bool Hit(string name)
+        public int Hits(string name)
         {
-            return Array.Exists(Server.Log(), line => line.Contains("/track/" + name + " "));
+            return Array.FindAll(Server.Log(), line => line.Contains("/track/" + name + " ")).Length;
         }
 
         public void Dispose()

@@ -217,23 +217,23 @@ using System.Collections.Generic;
 
                 float qt;
 
-                // Each milestone fires while the playhead is within half a second of its mark. For
-                // a 40 s clip the first quartile window is 9.5–10.5 s. The 0.8 s polling interval
-                // means a window may be hit on one poll or on two.
+                // Each milestone fires on the first poll within half a second of its mark. For a
+                // 40 s clip the first quartile window is 9.5–10.5 s. The 0.8 s polling interval
+                // may hit a window on two polls; the second finds the last position inside it.
                 qt = source.clip.length * 0.25f;
-                if (val >= qt - 0.5f && val <= qt + 0.5f) {
-                	StatEventReached(AdmanStat.FirstQuartile);
+                if (val >= qt - 0.5f && val <= qt + 0.5f && positionValue < qt - 0.5f) {
+                	SendStatEvent(AdmanStat.FirstQuartile);
                 }
 
                 qt = source.clip.length * 0.5f;
-                if (val >= qt - 0.5f && val <= qt + 0.5f) {
-                	StatEventReached(AdmanStat.SecondQuartile);
-                	StatEventReached(AdmanStat.Midpoint);
+                if (val >= qt - 0.5f && val <= qt + 0.5f && positionValue < qt - 0.5f) {
+                	SendStatEvent(AdmanStat.SecondQuartile);
+                	SendStatEvent(AdmanStat.Midpoint);
                 }
 
                 qt = source.clip.length * 0.75f;
-                if (val >= qt - 0.5f && val <= qt + 0.5f) {
-                	StatEventReached(AdmanStat.ThirdQuartile);
+                if (val >= qt - 0.5f && val <= qt + 0.5f && positionValue < qt - 0.5f) {
+                	SendStatEvent(AdmanStat.ThirdQuartile);
                 }
 
                 positionValue = val;
@@ -254,7 +254,8 @@ using System.Collections.Generic;
 
             if (positionValue > source.time) {
                 timer.text = "00:00";
-                OnCompletion();
+                if (OnCompletion != null)
+                	OnCompletion();
                 positionValue = 0f;
                 items["rewind"].SetActive(false);
             }
@@ -289,6 +290,9 @@ using System.Collections.Generic;
         	try {
             	DrawBanner(new Rect(x, y, data.banner.width, data.banner.height), layer);
         	} catch (NullReferenceException) {
+        		// Only a missing banner is handled here; any other null reference is not hidden.
+        		if (data.banner != null)
+        			throw;
         		if (data.sound == null || data.sound.src == null) 
         			return;
 
@@ -300,6 +304,8 @@ using System.Collections.Generic;
         	try {
             	DrawBanner(new Rect(x, y, data.banner.width, data.banner.height), sortingLayer);
             } catch (NullReferenceException) {
+        		if (data.banner != null)
+        			throw;
         		if (data.sound == null || data.sound.src == null) 
         			return;
 
@@ -311,6 +317,8 @@ using System.Collections.Generic;
         	try {
         		DrawBanner(new Rect(x, y, data.banner.width, data.banner.height), layer, sortingLayer);
         	} catch (NullReferenceException) {
+        		if (data.banner != null)
+        			throw;
         		if (data.sound == null || data.sound.src == null) 
         			return;
 
@@ -379,7 +387,8 @@ using System.Collections.Generic;
 
 	            AddButton(canvas.transform, items["banner"], image,
             		delegate {
-        				OnClick();
+        				if (OnClick != null)
+        					OnClick();
             	});
         	}
 
@@ -455,7 +464,7 @@ using System.Collections.Generic;
             Compose();
             // An impression is reported only for adverts with a visible banner.
             if (data.banner != null)
-            	StatEventReached(AdmanStat.Impression);
+            	SendStatEvent(AdmanStat.Impression);
         }
 
 		private void AddButton(Transform t, GameObject obj, Texture2D texture, UnityEngine.Events.UnityAction cb, float scale) {
@@ -525,6 +534,8 @@ using System.Collections.Generic;
 			btn.gameObject.SetActive(true);
 			btn.transform.SetParent(t);
 			
+			// A button kept from an earlier show drops its old callback first.
+			btn.onClick.RemoveAllListeners();
 			if (cb != null)
 				btn.onClick.AddListener(cb);
 
@@ -538,7 +549,7 @@ using System.Collections.Generic;
         }
 
         public RenderMode GetRenderMode() {
-        	if (items["canvas"] == null) {
+        	if (!items.ContainsKey("canvas") || items["canvas"] == null) {
 				return RenderMode.ScreenSpaceCamera;
         	}
 
@@ -551,7 +562,7 @@ using System.Collections.Generic;
         }
 
         public void SetRenderMode(RenderMode mode) {
-        	if (items["canvas"] == null)
+        	if (!items.ContainsKey("canvas") || items["canvas"] == null)
         		return;
 
         	var canvas = items["canvas"].GetComponent<Canvas>();
@@ -567,6 +578,12 @@ using System.Collections.Generic;
             if (!items.ContainsKey("canvas"))
             	return;
 
+            // The dimming texture and its sprite are not objects of the canvas: they go with it.
+            if (items.ContainsKey("background")) {
+            	var sprite = items["background"].GetComponent<Image>().sprite;
+            	GameObject.Destroy(sprite.texture);
+            	GameObject.Destroy(sprite);
+            }
         	GameObject.Destroy(items["canvas"]);
             GameObject.Destroy(items["audio"]);
             items.Clear();
@@ -589,6 +606,8 @@ using System.Collections.Generic;
             	ShowBanner(new Rect(x, y, data.banner.width, data.banner.height),
             		layer);
             } catch (NullReferenceException) {
+            	if (data.banner != null)
+            		throw;
             	if (data.sound == null || data.sound.src == null) 
             		return;
             	// The zero rect goes straight to DrawBanner, so the size check in ShowBanner(Rect,
@@ -602,6 +621,8 @@ using System.Collections.Generic;
 	            ShowBanner(new Rect(x, y, data.banner.width, data.banner.height),
 	            	layer, sortingLayer);
             } catch (NullReferenceException) {
+            	if (data.banner != null)
+            		throw;
             	if (data.sound == null || data.sound.src == null) 
             		return;
             	DrawBanner(new Rect(0, 0, 0, 0), layer, sortingLayer);	

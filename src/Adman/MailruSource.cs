@@ -252,7 +252,7 @@ namespace Adman
 
 			AdmanBannerData banner = GetBannerData(rolls);
 
-			if (sound.src == null && banner.src == null)
+			if (sound.src == null && (banner == null || banner.src == null))
 			{
 				return null;
 			}

@@ -63,7 +63,7 @@ namespace Adman {
 
                 androidId = secure.CallStatic<String>("getString", contentResolver, "android_id");
 
-                AndroidJavaObject telephonyManager = new AndroidJavaObject ("android.telephony.TelephonyManager");
+                AndroidJavaObject telephonyManager = currentActivity.Call<AndroidJavaObject>("getSystemService", "phone");
                 imsi = telephonyManager.Call<string>("getDeviceId");
 
                 AndroidJavaClass advertIdClient = new AndroidJavaClass ("com.google.android.gms.ads.identifier.AdvertisingIdClient");

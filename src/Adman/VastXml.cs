@@ -17,7 +17,7 @@ namespace Adman
         {
             Dictionary<string, string> ret = new Dictionary<string, string>();
 
-            for (int i = 0; i < list.Count - 1; ++i)
+            for (int i = 0; i < list.Count; ++i)
             {
                 XmlNode node = list.Item(i);
                 string key = node.Attributes[k].Value;
@@ -84,8 +84,8 @@ namespace Adman
         }
 
         /// <summary>
-        /// A missing node gives 0. Only the field after the last colon is parsed, so "00:00:30"
-        /// gives 30.
+        /// A missing node gives 0. The fields are hours, minutes and seconds, so "00:01:30.5"
+        /// gives 90.5, whatever the locale.
         /// </summary>
         public static float GetDuration(XmlNode duration)
         {
@@ -96,7 +96,10 @@ namespace Adman
 
             string duration_val = GetXmlCData(duration.InnerText);
             string[] time_val = duration_val.Split(new char[]{':'});
-            return Single.Parse(time_val[time_val.Length-1]);
+            float seconds = 0f;
+            foreach (string field in time_val)
+                seconds = seconds * 60 + Single.Parse(field, System.Globalization.CultureInfo.InvariantCulture);
+            return seconds;
         }
 
         /// <summary>
@@ -131,18 +134,18 @@ namespace Adman
         }
 
         /// <summary>
-        /// Returns null when skip is true or neither key is present. "skipTime" takes precedence
+        /// Returns null when skip is false or neither key is present. "skipTime" takes precedence
         /// over "skipTime2", and colons become dots before Double.Parse.
         /// </summary>
         public static double? GetSkipTime(bool skip, Dictionary<string, string> ext)
         {
-            if (skip == true) return null;
+            if (skip == false) return null;
             if (!ext.ContainsKey("skipTime") && !ext.ContainsKey("skipTime2"))
                 return null;
 
             string skipTime = (ext.ContainsKey("skipTime") ? ext["skipTime"] : ext["skipTime2"]).Replace(":", ".");
 
-            return Double.Parse(skipTime);
+            return Double.Parse(skipTime, System.Globalization.CultureInfo.InvariantCulture);
         }
 
         /// <summary>
@@ -238,7 +241,7 @@ namespace Adman
             // Заполняю настройки.
             Dictionary<string, string> extensions = ExtensionsToDict(data.GetNode(TagName.Extensions).ChildNodes, "type");
             // Only "skipTime" sets hasSkip. If "skipTime2" is the only key, hasSkip is false and
-            // GetSkipTime reads "skipTime2".
+            // there is no skip time.
             bool hasSkip = extensions.ContainsKey("skipTime");
 
             AdmanSettingsData settings = new AdmanSettingsData(

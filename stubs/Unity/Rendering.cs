@@ -196,10 +196,11 @@ namespace UnityEngine
     public class Sprite : Object
     {
         public Rect rect { get; private set; }
+        public Texture2D texture { get; private set; }
 
         public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot)
         {
-            return new Sprite { rect = rect, name = texture == null ? "" : texture.name };
+            return new Sprite { rect = rect, texture = texture, name = texture == null ? "" : texture.name };
         }
     }
 

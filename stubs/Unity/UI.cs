@@ -109,6 +109,12 @@ namespace UnityEngine.Events
             listeners.Add(call);
         }
 
+        // Only the listeners added from code; the persistent calls stay, as in Unity.
+        public void RemoveAllListeners()
+        {
+            listeners.Clear();
+        }
+
         public void Invoke()
         {
             InvokePersistent();
