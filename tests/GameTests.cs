@@ -366,6 +366,22 @@ namespace GameTests
         }
 
         [Fact]
+        public void AnAbilityBoughtForTheSkinSwitchedToIsFreedWhenItsTabOpens()
+        {
+            StartGame(coins: 400);
+            Engine.Find("SkillsTab", true).GetComponent<AbilitiesShop>().buyableAbilities = new[] { new BuyableAbility { ability = Of<JumpAbility>() } };
+            PlayerPrefs.SetInt("Ability_JumpAbility_skin1_bought", 1);
+            Play.Click("btnShop");
+            Play.Click("btnTabSkills");
+            Assert.Contains(Engine.Find("SkillsTab").GetComponent<AbilitiesShop>(), Of<JumpAbility>().deactivators);
+
+            Play.Click("btnTabSkins");
+            Play.Click("btnSkin(Clone)");
+            Play.Click("btnTabSkills");
+            Assert.Empty(Of<JumpAbility>().deactivators);
+        }
+
+        [Fact]
         public void AMissionWrapsToItsFirstTaskAndResumesWithinItsTasks()
         {
             StartGame(missions: true);
@@ -391,6 +407,28 @@ namespace GameTests
         }
 
         [Fact]
+        public void AOneTaskMissionPastItsEndRestartsAtItsTask()
+        {
+            StartGame(missions: true);
+            Mission mission = new GameObject("Mission2").AddComponent<Mission>();
+            mission.tasks = new System.Collections.Generic.List<Task> { new Task(TaskType.Eat, 1) };
+            PlayerPrefs.SetInt("Mission_Mission2_progress", 3);
+            // A seed whose first draw takes the one-in-five restart.
+            int seed = 0;
+            while (new System.Random(seed).NextDouble() >= 0.2)
+            {
+                seed++;
+            }
+            Random.InitState(seed);
+
+            Engine.Frame();
+
+            Assert.Equal(0, mission.currentTask);
+            Assert.Equal(0, PlayerPrefs.GetInt("Mission_Mission2_progress"));
+            Play.NoErrors();
+        }
+
+        [Fact]
         public void EatenFoodRespawnsElsewhereWhileDensStayGone()
         {
             StartGame();
@@ -406,6 +444,22 @@ namespace GameTests
             Assert.Equal(4, food.childCount);
             Assert.All(food.Childs(), item => Assert.NotEqual(eaten, item.position));
             Assert.Equal(1, dens.childCount);
+        }
+
+        [Fact]
+        public void AFullTableThatKeepsItsCountRespawnsOnTheFreedPoint()
+        {
+            StartGame();
+            GamePrefabs.Instance.items[2].keepCount = true;
+            Transform dens = Engine.Find("GamePrefabs/Homes").transform;
+            Vector3 freed = dens.GetChild(0).position;
+            Object.Destroy(dens.GetChild(0).gameObject);
+
+            Engine.Run(0.2f);
+
+            Assert.Equal(2, dens.childCount);
+            Assert.Contains(dens.Childs(), den => den.position == freed);
+            Play.NoErrors();
         }
 
         [Fact]

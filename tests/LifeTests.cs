@@ -450,6 +450,24 @@ namespace GameTests
         }
 
         [Fact]
+        public void OnlyAnActiveGrownFemaleBecomesTheMother()
+        {
+            Player player = Start();
+            Bot first = Recruit(player);
+            player.GetAbility<GetAllysAbility>().level = 1;
+            Bot second = Spawned("FemaleWolf", new Vector3(3f, 0f, 5f), 1);
+            Before(player, second);
+            Play.Click("btnGetAlly");
+            second.GetAbility<AllyAbility>().AddDeactivator(second);
+
+            Before(player, Home().GetComponent<Collider>());
+            Play.Click("btnMakeChild");
+            Engine.Run(8f);
+
+            Assert.Equal(new[] { second.GetAbility<AllyAbility>() }, player.GetAbility<GetAllysAbility>().allies);
+        }
+
+        [Fact]
         public void UnfedYoungStarveAfterTwoMinutes()
         {
             Player player = Start();
@@ -460,6 +478,23 @@ namespace GameTests
             Assert.Empty(Object.FindObjectsOfType<ChildAbility>());
             Assert.Equal("All your childs starved to death.", GameManager.Instance.infoText.text);
             Assert.Contains("[Flurry stand-in] event Chidren died", Engine.Log);
+        }
+
+        [Fact]
+        public void AHumanWhoWalksOffDuringTheSaveEndsItWithNoOneSaved()
+        {
+            Player player = Start();
+            Human human = Object.FindObjectOfType<Human>();
+            Before(player, human);
+
+            Play.Click("btnSaveHuman");
+            Engine.Run(1f);
+            human.transform.position += new Vector3(20f, 0f, 0f);
+            Engine.Run(5f);
+
+            Assert.True(human != null);
+            Assert.True(player.GetAbility<MoveAbility>().gameObject.activeSelf);
+            Play.NoErrors();
         }
 
         [Fact]
