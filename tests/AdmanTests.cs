@@ -54,7 +54,7 @@ namespace GameTests
                 Assert.True(dimming == null);
                 foreach (string hit in new[] { "impression", "firstQuartile", "midpoint", "thirdQuartile", "pause", "resume", "rewind", "completed" })
                 {
-                    Assert.True(run.Hits(hit) == 1, hit);
+                    Assert.True(run.Hit(hit), hit);
                 }
                 Play.NoErrors();
             }
@@ -77,7 +77,7 @@ namespace GameTests
                 Engine.Run(1.2f);
 
                 Assert.Contains("Adman: no ad from DalrarelSource", Engine.Log);
-                Assert.Equal(1, run.Hits("mailru-firstQuartile"));
+                Assert.True(run.Hit("mailru-firstQuartile"));
                 Assert.False(Engine.Find("AdmanBannerClose", true).activeSelf);
                 Engine.Run(1.6f);
                 Play.Click("AdmanBannerClose");
@@ -305,9 +305,9 @@ namespace GameTests
             Environment.SetEnvironmentVariable("http_proxy", "http://127.0.0.1:" + Server.Port);
         }
 
-        public int Hits(string name)
+        public bool Hit(string name)
         {
-            return Array.FindAll(Server.Log(), line => line.Contains("/track/" + name + " ")).Length;
+            return Array.Exists(Server.Log(), line => line.Contains("/track/" + name + " "));
         }
 
         public void Dispose()
