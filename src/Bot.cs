@@ -41,7 +41,7 @@ public class Bot : Animal
         {
             var template = GamePrefabs.Instance.mapMark;
             mapMark = Instantiate(template, transform.position,
-                template.transform.rotation) as GameObject;
+                template.transform.rotation);
             mapMark.transform.parent = GameManager.Instance.mapMarksContainer;
 
             var render = mapMark.GetComponentInChildren<Renderer>();
@@ -63,7 +63,7 @@ public class Bot : Animal
 
             var template = GamePrefabs.Instance.mapMark;
             mapMark = Instantiate(template, transform.position,
-                template.transform.rotation) as GameObject;
+                template.transform.rotation);
             mapMark.transform.parent = GameManager.Instance.mapMarksContainer;
 
             var render = mapMark.GetComponentInChildren<Renderer>();

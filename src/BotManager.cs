@@ -118,7 +118,7 @@ public class BotManager : MonoBehaviour
         // One bot is spawned on each waypoint at start.
         foreach (Transform wayPoint in wayPoints)
         {
-            var bot = Instantiate(GamePrefabs.Instance.bots.RandomItem(), wayPoint.position, wayPoint.rotation) as GameObject;
+            var bot = Instantiate(GamePrefabs.Instance.bots.RandomItem(), wayPoint.position, wayPoint.rotation);
             bot.transform.parent = botContainer;
         }
         for (int i = 0; i < allysCount; i++)
@@ -135,7 +135,7 @@ public class BotManager : MonoBehaviour
             }
             else
             {
-                var all = Instantiate(GamePrefabs.Instance.allys.RandomItem(), tr.position, tr.rotation) as GameObject;
+                var all = Instantiate(GamePrefabs.Instance.allys.RandomItem(), tr.position, tr.rotation);
                 all.transform.parent = botContainer;
                 pointToAlly.Add(tr);
             }
@@ -152,7 +152,7 @@ public class BotManager : MonoBehaviour
         // spawns maxBots minus the current count, or nothing if the count is already at maxBots.
         for (int i = 0; i < maxBots - bots.Count; i++)
         {
-            var bot = Instantiate(GamePrefabs.Instance.bots.RandomItem(), wayPoints.RandomItem().position, Quaternion.identity) as GameObject;
+            var bot = Instantiate(GamePrefabs.Instance.bots.RandomItem(), wayPoints.RandomItem().position, Quaternion.identity);
             bot.transform.parent = botContainer;
         }
     }

@@ -65,7 +65,7 @@ public class CustomizeAbillity : Ability
                     }
                     else
                     {
-                        var model = Instantiate(customizable[selected].model, startModel.transform.position, startModel.transform.rotation) as GameObject;
+                        var model = Instantiate(customizable[selected].model, startModel.transform.position, startModel.transform.rotation);
                         model.transform.parent = startModel.transform.parent;
                         model.transform.localScale = startModel.transform.localScale;
 

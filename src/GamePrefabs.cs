@@ -97,7 +97,7 @@ public class GamePrefabs : MonoBehaviour {
 
     void SpawnItem(Transform point) {
       Quaternion rotation = (randomYRotation) ? QuaternionExtensions.RandomYRotation() : point.rotation;
-      GameObject item = Instantiate(items.RandomItem(), point.position, rotation) as GameObject;
+      GameObject item = Instantiate(items.RandomItem(), point.position, rotation);
       item.transform.parent = container;
       // An empty tag keeps the prefab's own tag.
       if (!string.Equals(tag, string.Empty)) {

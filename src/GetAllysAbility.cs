@@ -59,7 +59,7 @@ public class GetAllysAbility : ActiveAbility
         // With alliesCount 5 and childsCount 2, this spawns 3 allies near the player.
         for (int i = childsCount; i < alliesCount; i++)
         {
-            var ally = Instantiate(GamePrefabs.Instance.allys.RandomItem(), animal.transform.position.RandomizeXZ(2), animal.transform.rotation) as GameObject;
+            var ally = Instantiate(GamePrefabs.Instance.allys.RandomItem(), animal.transform.position.RandomizeXZ(2), animal.transform.rotation);
             var allyAnimal = ally.GetComponent<Animal>();
             var allyAbility = allyAnimal.GetAbility<AllyAbility>();
 

@@ -11,7 +11,7 @@ public class Human : MonoBehaviour {
 	void CreateMark()
 	{
 		GameObject prefab = GamePrefabs.Instance.mapMark; 
-		mapMark = Instantiate(prefab, transform.position, prefab.transform.rotation) as GameObject;
+		mapMark = Instantiate(prefab, transform.position, prefab.transform.rotation);
 		mapMark.transform.parent = LANRIDOR.GameManager.Instance.mapMarksContainer;
 		
 		Renderer renderer = mapMark.GetComponentInChildren<Renderer>();

@@ -171,7 +171,7 @@ public class MakeChildAbility : ActiveAbility
 
         if (home != null) 
         { 
-            var tempEgg = Instantiate(GamePrefabs.Instance.egg, home.position, GamePrefabs.Instance.egg.transform.rotation) as GameObject;
+            var tempEgg = Instantiate(GamePrefabs.Instance.egg, home.position, GamePrefabs.Instance.egg.transform.rotation);
             egg = tempEgg;
         }
 
@@ -273,7 +273,7 @@ public class MakeChildAbility : ActiveAbility
     /// </summary>
     private ChildAbility MakeChild(AllyAbility female)
     {
-        GameObject curChild = Instantiate(GamePrefabs.Instance.childBot, animal.transform.position.RandomizeXZ(1f) + 0.1f * Vector3.up, Quaternion.identity) as GameObject;
+        GameObject curChild = Instantiate(GamePrefabs.Instance.childBot, animal.transform.position.RandomizeXZ(1f) + 0.1f * Vector3.up, Quaternion.identity);
         Animal curChildAnimal = curChild.GetComponent<Animal>();
         ChildAbility curChildAbility = curChildAnimal.GetAbility<ChildAbility>();
         childs.Add(curChildAbility);

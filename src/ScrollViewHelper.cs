@@ -32,7 +32,7 @@ public class ScrollViewHelper : MonoBehaviour {
   public void ScrollRight() {
     // Each step moves itemsPerScroll items as a fraction of the whole. With 3 of 12 items, each
     // step adds 0.25.
-    scrollTarget += (float)itemsPerScroll / (float)totalItems;
+    scrollTarget += (float)itemsPerScroll / totalItems;
     if (scrollTarget > 1f) {
       scrollTarget = 1f;
     }
@@ -41,7 +41,7 @@ public class ScrollViewHelper : MonoBehaviour {
   }
 
   public void ScrollLeft() {
-    scrollTarget -= (float)itemsPerScroll / (float)totalItems;
+    scrollTarget -= (float)itemsPerScroll / totalItems;
     if (scrollTarget < 0f) {
       scrollTarget = 0f;
     }

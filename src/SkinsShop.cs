@@ -79,7 +79,7 @@ public class SkinsShop : MonoBehaviour
             for (int i = 1; i < customize.customizable.Length; i++)
             {
                 var c = customize.customizable[i];
-                skinsItems[i] = Instantiate(templateSkin, parentTr) as SkinShopItem;
+                skinsItems[i] = Instantiate(templateSkin, parentTr);
                 // Instantiate with a parent can alter the scale, so the template's local scale is
                 // copied over.
                 skinsItems[i].transform.localScale = templateSkin.transform.localScale;

@@ -32,7 +32,7 @@ public class DalrarelSource : AdmanSource {
         // 640x640.
         for (int i = 0; i < items.list.Count; i ++)
         {
-            JSONObject item = (JSONObject) items.list[i];
+            JSONObject item = items.list[i];
             String type = item.GetField("type").str;
             if ("text".Equals(type)) {
                 textButton = item.GetField("text").str;
@@ -49,7 +49,7 @@ public class DalrarelSource : AdmanSource {
         JSONObject stats = data.GetField("stats");
         for (int i = 0; i < stats.list.Count; i ++)
         {
-            JSONObject stat = (JSONObject) stats.list[i];
+            JSONObject stat = stats.list[i];
             statData.Append (stat.GetField ("type").str, stat.GetField ("url").str);
         }
         return new AdmanData (data.HasField("bannerId") ? data.GetField ("bannerId").str : null

@@ -163,7 +163,7 @@ namespace LANRIDOR
 
                 for (int i = 2; i <= LevelMax; i++)
                 {
-                    GameObject item = (GameObject)Instantiate(levelButton);
+                    GameObject item = Instantiate(levelButton);
                     item.transform.parent = panelLevels.transform;
                     item.name = "btnLevel" + i.ToString();
                     item.GetComponent<LevelButton>().levelNumber = i;
