@@ -74,8 +74,7 @@ public class AbilitiesShop : MonoBehaviour
 	{
 		// The key uses the selected skin field, not the skin argument, so upgrades are stored per
 		// selected skin.
-		var name = "Ability_" + ability.GetType().FullName + "_skin" + selectedSkin;
-		return name;
+		return "Ability_" + ability.GetType().FullName + "_skin" + selectedSkin;
 	}
 
 	private void LoadPlayerPrefs()
@@ -115,7 +114,7 @@ public class AbilitiesShop : MonoBehaviour
 
 	private void SavePlayerPrefs()
 	{
-		var startLevel = baseUpgrade ? skin.minValue : 0; ;
+		var startLevel = baseUpgrade ? skin.minValue : 0;
 
 		foreach (var upgradable in upgradableAbilities)
 		{

@@ -171,8 +171,7 @@ public class MakeChildAbility : ActiveAbility
 
         if (home != null) 
         { 
-            var tempEgg = Instantiate(GamePrefabs.Instance.egg, home.position, GamePrefabs.Instance.egg.transform.rotation);
-            egg = tempEgg;
+            egg = Instantiate(GamePrefabs.Instance.egg, home.position, GamePrefabs.Instance.egg.transform.rotation);
         }
 
         UIController.Instance.FadeTo(new Color(0, 0, 0, 0), 1f);
@@ -223,8 +222,7 @@ public class MakeChildAbility : ActiveAbility
     {
         int count = PlayerPrefs.GetInt("grownChildsCount");
         // The stored position is taken at the moment of growing and is not updated later.
-        GrownChild tempChild = new GrownChild(grownChild, grownChild.animal.transform.position);
-        grownChilds.Add(tempChild);
+        grownChilds.Add(new GrownChild(grownChild, grownChild.animal.transform.position));
         PlayerPrefs.SetInt("grownChildsCount", count + 1);
         // Rewrites every entry so the saved keys keep the same order as the list.
         for (int i = 0; i < grownChilds.Count; i++)
@@ -235,9 +233,7 @@ public class MakeChildAbility : ActiveAbility
 
     public void RemoveGrownChild(ChildAbility grownChild)
     {
-        int count = PlayerPrefs.GetInt("grownChildsCount");
-        // Unused here; the match is made by child reference.
-        GrownChild tempChild = new GrownChild(grownChild, grownChild.animal.transform.position);
+        // The match is made by child reference.
         for (int i = 0; i < grownChilds.Count; i++)
         {
             if (grownChilds[i].child == grownChild)
@@ -328,9 +324,8 @@ public class MakeChildAbility : ActiveAbility
 
     public void StartGrowUp()
     {
-        foreach (ChildAbility _child in childs)
+        foreach (ChildAbility child in childs)
         {
-            ChildAbility child = _child;
             child.GrowUp();
             AllyAbility grownAlly = child.GetAbility<AllyAbility>();
             if (grownAlly != null)

@@ -76,11 +76,9 @@ public class MecanimHelper: MonoBehaviour
 	IEnumerator ChangeAnimState(AnimToSet animToSet, float time)
 	{
 		yield return new WaitForSeconds(time);
-		AnimToSet anim;
-		anim = (AnimToSet)animToSet;
 		// Skips the reset if the animator was destroyed during the wait.
-		if(anim.animator != null)
-			anim.animator.SetBool(anim.name, anim.boolValue);
+		if(animToSet.animator != null)
+			animToSet.animator.SetBool(animToSet.name, animToSet.boolValue);
 	}
 	
 }

@@ -74,7 +74,7 @@ public class Mission : MonoBehaviour {
 			
 			spawns.Add(transform);
 			
-			GameObject boss = Instantiate(GamePrefabs.Instance.bosses.RandomItem(), transform.position, Quaternion.identity);
+			Instantiate(GamePrefabs.Instance.bosses.RandomItem(), transform.position, Quaternion.identity);
 		}
 	}
 	

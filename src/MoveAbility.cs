@@ -31,8 +31,7 @@ public class MoveAbility : PassiveAbility {
         RaycastHit rHit;
         // Starts 0.2 above the feet so ground touching the animal still gets hit.
         Ray ray = new Ray(this.animal.transform.position + 0.2f * animal.transform.up, -animal.transform.up);
-        bool b = Physics.Raycast(ray, out rHit, 2f, layerMask, QueryTriggerInteraction.Ignore);
-		if(b)
+		if(Physics.Raycast(ray, out rHit, 2f, layerMask, QueryTriggerInteraction.Ignore))
         {
             // Moves about a quarter of the way toward the ground normal each second, so turns are
             // smooth.
@@ -100,7 +99,7 @@ public class MoveAbility : PassiveAbility {
         {
             RaycastHit hit;
             float speed = Mathf.Abs(moveDirection.x) + moveDirection.y;
-            Ray rayForward = new Ray(animal.transform.position, base.transform.forward * speed);
+            Ray rayForward = new Ray(animal.transform.position, transform.forward * speed);
             // The player stops moving and turning when an obstacle lies within this step's
             // distance.
             if (Physics.SphereCast(rayForward, 1f, speed * moveSpeed * speedMultiplyer * refreshTime, ObstakleLayerMask))
@@ -108,7 +107,7 @@ public class MoveAbility : PassiveAbility {
             else
                 hitSpeedMultiplyer = 1f;
         }
-        Ray ray = new Ray(base.transform.position + 0.3f * base.transform.up, base.transform.forward * moveDirection.y);
+        Ray ray = new Ray(transform.position + 0.3f * transform.up, transform.forward * moveDirection.y);
         Debug.DrawRay(ray.origin, ray.direction);
         // The probe gets longer with speed; when it hits, the step is cut to 20% and the slope
         // factor is skipped.

@@ -31,6 +31,6 @@ public class SmoothFollow : MonoBehaviour {
     // Height follows at 0.3 of the damping, so vertical motion is smoothed more than horizontal.
     wantedPosition.y = Mathf.Lerp(transform.position.y, target.TransformPoint(offset).y, Time.deltaTime * positionDamping*0.3f); 
     transform.position = wantedPosition;
-    transform.rotation = Quaternion.Lerp(transform.rotation, Quaternion.Euler(target.eulerAngles - rotationOffset), Time.deltaTime * rotationDamping); ;
+    transform.rotation = Quaternion.Lerp(transform.rotation, Quaternion.Euler(target.eulerAngles - rotationOffset), Time.deltaTime * rotationDamping);
   }
 }

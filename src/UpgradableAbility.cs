@@ -26,10 +26,7 @@ public class UpgradableAbility : MonoBehaviour
 		// match.
 		foreach (var ability in Player.Instance.abilities)
 		{
-			var typeOfAbility = ability.GetType();
-			var type = typeOfAbility.FullName;
-
-			if (string.Equals(type, abilityTypeName))
+			if (string.Equals(ability.GetType().FullName, abilityTypeName))
 			{
 				this.ability = ability;
 				break;

@@ -34,7 +34,7 @@ public class WorldInit : MonoBehaviour
 		{
 			if(prefabs[i] != null)
 			{
-				GameObject g2 = Instantiate(prefabs[i]);
+				Instantiate(prefabs[i]);
 			}
 		}
 		if(randomSpawn != null)

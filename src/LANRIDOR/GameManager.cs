@@ -411,8 +411,6 @@ namespace LANRIDOR
 
             while (timer > Time.realtimeSinceStartup)
             {
-                float progress = duration - timer + Time.realtimeSinceStartup;
-
                 yield return null;
             }
         }
