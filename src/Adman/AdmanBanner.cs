@@ -117,11 +117,11 @@ using System.Collections.Generic;
 		        	// Distance from the bottom edge to the centred banner's lower edge. In the
 		        	// example that is 960 − 504.6 = 455.4. The banner is shrunk only when the top
 		        	// of the controls rises above it.
-		        	var nameMidPoint = (r.height / 2) - (value / 2);
-		        	var nameOverlap = (content.anchoredPosition.y + content.rect.height) - nameMidPoint;
+		        	var bannerBottom = (r.height / 2) - (value / 2);
+		        	var overlap = (content.anchoredPosition.y + content.rect.height) - bannerBottom;
 		        	
-		        	if (nameMidPoint < content.anchoredPosition.y + content.rect.height) {
-		        		value -= nameOverlap + ButtonSpacing;
+		        	if (bannerBottom < content.anchoredPosition.y + content.rect.height) {
+		        		value -= overlap + ButtonSpacing;
 		        	}
 
 					var img = items["banner"].GetComponent<Image>();
@@ -151,13 +151,13 @@ using System.Collections.Generic;
 	                    var img = items["banner"].GetComponent<Image>();
 	                    ResizeBanner(img, new Vector2(value, value));
 
-						var content2 = items["banner"].GetComponent<RectTransform>();
+						var bannerRect = items["banner"].GetComponent<RectTransform>();
 						// Shifts the banner left by half the width left over beside it, keeping a
 						// 1 % margin of the shorter side.
 						value = r.width / 2 - width / 2 - minDisplaySide * Spacing;
 
-						content2.anchoredPosition = new Vector3 (-value,
-							content2.anchoredPosition.y, 0);
+						bannerRect.anchoredPosition = new Vector3 (-value,
+							bannerRect.anchoredPosition.y, 0);
 
 						controlsContainer = items["close"].GetComponent<RectTransform>();
 						controlsContainer.anchoredPosition = new Vector2 (-Indent * 1.3f, -Indent * 1.3f);

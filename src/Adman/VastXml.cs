@@ -31,8 +31,8 @@ namespace Adman
         {
             for(int i=0; i<list.Count; ++i)
             {
-                bool a = list.Item(i).Attributes["type"] != null;
-                if (a && list.Item(i).Attributes["type"].Value.IndexOf(format) > -1)
+                bool hasType = list.Item(i).Attributes["type"] != null;
+                if (hasType && list.Item(i).Attributes["type"].Value.IndexOf(format) > -1)
                     return list.Item(i);
             }
             return null;
