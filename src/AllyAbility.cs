@@ -61,8 +61,8 @@ public class AllyAbility : PassiveAbility
         else
         {
             bool follow = false;
-            RaycastHit[] ray = Physics.SphereCastAll(animal.transform.position, allyDefenseRadius, Vector3.up, allyDefenseRadius, allyDefenseMask);
-            foreach (RaycastHit rh in ray)
+            RaycastHit[] hits = Physics.SphereCastAll(animal.transform.position, allyDefenseRadius, Vector3.up, allyDefenseRadius, allyDefenseMask);
+            foreach (RaycastHit rh in hits)
             {
                 Animal ani = rh.collider.GetComponent<Animal>();
                 if (ani != null)

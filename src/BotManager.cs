@@ -135,8 +135,8 @@ public class BotManager : MonoBehaviour
             }
             else
             {
-                var all = Instantiate(GamePrefabs.Instance.allys.RandomItem(), tr.position, tr.rotation);
-                all.transform.parent = botContainer;
+                var ally = Instantiate(GamePrefabs.Instance.allys.RandomItem(), tr.position, tr.rotation);
+                ally.transform.parent = botContainer;
                 pointToAlly.Add(tr);
             }
         }

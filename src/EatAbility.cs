@@ -16,14 +16,14 @@ public class EatAbility : ActiveAbility
 
     private Health health;
     private Satiety satiety;
-    private MoveAbility ma;
+    private MoveAbility moveAbility;
 
     protected override void Start()
     {
         base.Start();
         health = GetAbility<Health>();
         satiety = GetAbility<Satiety>();
-        ma = GetAbility<MoveAbility>();
+        moveAbility = GetAbility<MoveAbility>();
         trigger.itemCheckers.Add(this);
     }
     public override void Act()

@@ -23,17 +23,17 @@ public class Endurance : StatAbility
     public override void Act()
     {
         base.Act();
-        float regenragetemp = regenRate;
+        float regen = regenRate;
         float move = Mathf.Abs(moveAbility.moveDirection.y);
         if (move > 0)
         {
             // Moving above half speed stops regeneration; slower movement halves it.
             if(move > 0.5f)
-                regenragetemp = 0;
+                regen = 0;
             else
-                regenragetemp /= 2;
+                regen /= 2;
         }
-        Value += regenragetemp * refreshTime;
+        Value += regen * refreshTime;
     }
 
     public void Change(float change)

@@ -102,7 +102,7 @@ public class Food : MonoBehaviour
     {
         // Returns the progress gained by this bite, capped at 1. With size 4, damage 1 and
         // progress 0.5, progress becomes 0.75 and the return is 0.25.
-        float d1 = progress < 1 ? progress : 1;
+        float progressBefore = progress < 1 ? progress : 1;
         if (progress < 1)
         {
             progress += damage / size;
@@ -123,9 +123,9 @@ public class Food : MonoBehaviour
                 }
             }
         }
-        float d2 = progress < 1 ? progress : 1;
+        float progressAfter = progress < 1 ? progress : 1;
 
-        return d2 - d1;
+        return progressAfter - progressBefore;
     }
     public void SetTrigger(bool isTrigger)
     {

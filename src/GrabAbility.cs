@@ -100,9 +100,9 @@ public class GrabAbility : ActiveAbility
             foodInMouth = null;
             // Once the mouth is empty, the first nearby object that is accepted becomes the next
             // grab target.
-            foreach (var trigger in triggerCollider.collidedObjects)
+            foreach (var collided in triggerCollider.collidedObjects)
             {
-                if (CheckItem(trigger))
+                if (CheckItem(collided))
                 {
                     break;
                 }
@@ -197,9 +197,9 @@ public class GrabAbility : ActiveAbility
             }
 
             food = null;
-            foreach (var trigger in triggerCollider.collidedObjects)
+            foreach (var collided in triggerCollider.collidedObjects)
             {
-                if (CheckItem(trigger))
+                if (CheckItem(collided))
                 {
                     break;
                 }

@@ -134,8 +134,8 @@ public class Health : StatAbility
         }
         else
         {
-            var alAbil = GetAbility<AllyAbility>();
-            if (alAbil != null)
+            var allyAbility = GetAbility<AllyAbility>();
+            if (allyAbility != null)
             {
                 var child = GetAbility<ChildAbility>();
                 if (child != null)
@@ -145,12 +145,12 @@ public class Health : StatAbility
                     child.parent.childsCount--;
                     PlayerPrefs.SetInt("childsCount",child.parent.childsCount);
                 }
-                if (alAbil.isAlly)
+                if (allyAbility.isAlly)
                 {
-                    var getAllAbility = Player.Instance.GetAbility<GetAllysAbility>();
-                    getAllAbility.allies.Remove(alAbil);
-                    getAllAbility.alliesCount--;
-                    PlayerPrefs.SetInt("alliesCount", getAllAbility.alliesCount);
+                    var playerGetAllysAbility = Player.Instance.GetAbility<GetAllysAbility>();
+                    playerGetAllysAbility.allies.Remove(allyAbility);
+                    playerGetAllysAbility.alliesCount--;
+                    PlayerPrefs.SetInt("alliesCount", playerGetAllysAbility.alliesCount);
                 }
 
                 LANRIDORFlurry.Instance.pSetEventStr("Ally killed");

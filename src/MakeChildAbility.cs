@@ -177,8 +177,8 @@ public class MakeChildAbility : ActiveAbility
         UIController.Instance.FadeTo(new Color(0, 0, 0, 0), 1f);
         // Random.Range with ints excludes the maximum, so childsPerBirth = 3 gives 0 to 2, and the
         // loop makes 1 to 3 children. With childsPerBirth = 1 it always returns 0.
-        int childsCount = Random.Range(0, childsPerBirth);
-        for (int i = 0; i < childsCount + 1; i++)
+        int extraChilds = Random.Range(0, childsPerBirth);
+        for (int i = 0; i < extraChilds + 1; i++)
             MakeChild(female); 
         if (female != null)
         {

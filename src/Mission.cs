@@ -67,14 +67,14 @@ public class Mission : MonoBehaviour {
 		List<Transform> spawns = new List<Transform>();
 		for(int i=0; i<5; i++)
 		{
-			Transform transform = GamePointsManager.Instance.bossSpawns.RandomItem();
+			Transform spawn = GamePointsManager.Instance.bossSpawns.RandomItem();
 			
-			while(spawns.Contains(transform))
-				transform = GamePointsManager.Instance.bossSpawns.RandomItem();
+			while(spawns.Contains(spawn))
+				spawn = GamePointsManager.Instance.bossSpawns.RandomItem();
 			
-			spawns.Add(transform);
+			spawns.Add(spawn);
 			
-			Instantiate(GamePrefabs.Instance.bosses.RandomItem(), transform.position, Quaternion.identity);
+			Instantiate(GamePrefabs.Instance.bosses.RandomItem(), spawn.position, Quaternion.identity);
 		}
 	}
 	

@@ -33,12 +33,12 @@ public class PredatorAbility : PassiveAbility
             {
                 if (each.Value == 0)
                 {
-                    Animal animal = each.animal;
-                    animal.tag = "food";
-                    eatAbility.food = Food.Check(animal.gameObject);
-                    eatAbility.CheckItem(animal.gameObject);
+                    Animal deadAnimal = each.animal;
+                    deadAnimal.tag = "food";
+                    eatAbility.food = Food.Check(deadAnimal.gameObject);
+                    eatAbility.CheckItem(deadAnimal.gameObject);
                     if (grabAbility != null)
-                        grabAbility.CheckItem(animal.gameObject);
+                        grabAbility.CheckItem(deadAnimal.gameObject);
                 }
             }
             else
@@ -54,18 +54,18 @@ public class PredatorAbility : PassiveAbility
 
     public override bool CheckItem(GameObject item)
     {
-        Animal entyAnimal = item.GetComponentInChildren<Animal>(true);
+        Animal otherAnimal = item.GetComponentInChildren<Animal>(true);
         // Same-side animals are never eaten.
-        if (entyAnimal != null && entyAnimal.side != animal.side)
+        if (otherAnimal != null && otherAnimal.side != animal.side)
         {
-            Health aHealth = entyAnimal.GetAbility<Health>();
-            if (aHealth != null)
+            Health otherHealth = otherAnimal.GetAbility<Health>();
+            if (otherHealth != null)
             {
 
 
-                if (aHealth.Value == 0)
+                if (otherHealth.Value == 0)
                 {
-                    entyAnimal.tag = "food";
+                    otherAnimal.tag = "food";
                     eatAbility.food = Food.Check(item);
                     eatAbility.CheckItem(item);
                     return true;
@@ -73,8 +73,8 @@ public class PredatorAbility : PassiveAbility
                 else
                 {
                     // Live enemies are watched so they can be eaten once they die.
-                    if (aHealth != null)
-                        itemsToCheck.Add(aHealth);
+                    if (otherHealth != null)
+                        itemsToCheck.Add(otherHealth);
                 }
             }
         }
@@ -89,13 +89,13 @@ public class PredatorAbility : PassiveAbility
         {
             eatAbility.food = null;
         }
-        Animal entyAnimal = item.GetComponentInChildren<Animal>(true);
-        if (entyAnimal != null && entyAnimal.side != animal.side)
+        Animal otherAnimal = item.GetComponentInChildren<Animal>(true);
+        if (otherAnimal != null && otherAnimal.side != animal.side)
         {
-            Health aHealth = entyAnimal.GetAbility<Health>();
-            if (aHealth != null)
+            Health otherHealth = otherAnimal.GetAbility<Health>();
+            if (otherHealth != null)
             {
-                itemsToCheck.Remove(aHealth);
+                itemsToCheck.Remove(otherHealth);
 
             }
         }

@@ -117,9 +117,9 @@ public class SkinsShop : MonoBehaviour
         {
             selectedSkin = index;
             customize.SetCustom(selectedSkin);
-            foreach (var d in pushSelectedSkinImages)
+            foreach (var image in pushSelectedSkinImages)
             {
-                d.sprite = skins[selectedSkin].sprite;
+                image.sprite = skins[selectedSkin].sprite;
             }
         }
         else
@@ -131,9 +131,9 @@ public class SkinsShop : MonoBehaviour
 
                 selectedSkin = index;
                 customize.SetCustom(selectedSkin);
-                foreach (var d in pushSelectedSkinImages)
+                foreach (var image in pushSelectedSkinImages)
                 {
-                    d.sprite = skins[selectedSkin].sprite;
+                    image.sprite = skins[selectedSkin].sprite;
                 }
                 SelectSkin(index);
 

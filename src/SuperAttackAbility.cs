@@ -45,19 +45,19 @@ public class SuperAttackAbility : ActiveAbility
 
 			animal.animator.SetTrigger("specialAttack");
 
-			foreach (var gameObject in triggerCollider.collidedObjects)
+			foreach (var obj in triggerCollider.collidedObjects)
 			{
-				if(gameObject == null)
+				if(obj == null)
 				{
 					// A destroyed entry is skipped; the colliders after it still take damage.
 					continue;
 				}
-				var ally = gameObject.GetComponent<Animal>();
+				var otherAnimal = obj.GetComponent<Animal>();
 
 				// Damages only other sides; with level 2 each hit deals 25 + 20 = 45.
-				if (ally != null && ally.side != animal.side)
+				if (otherAnimal != null && otherAnimal.side != animal.side)
 				{
-					var health = ally.GetAbility<Health>();
+					var health = otherAnimal.GetAbility<Health>();
 
 					if (health != null)
 					{

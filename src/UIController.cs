@@ -34,10 +34,10 @@ public class UIController : MonoBehaviour
 	
 	public void SetMoney(int money)
 	{
-		string item = money.ToString();
+		string text = money.ToString();
 		for(int i = 0; i < moneyCounters.Length; i++)
 		{
-			moneyCounters[i].text = (item);
+			moneyCounters[i].text = text;
 		}
 	}
 	

@@ -24,8 +24,8 @@ public class WorldInit : MonoBehaviour
 			// Stops persistent objects from being spawned again when this scene reloads.
 			if(!instantiatedObjects.Contains(dontDestroyOnLoadPrefabs[i]))
 			{
-				GameObject g1 = Instantiate(dontDestroyOnLoadPrefabs[i]);
-				DontDestroyOnLoad(g1);
+				GameObject persistent = Instantiate(dontDestroyOnLoadPrefabs[i]);
+				DontDestroyOnLoad(persistent);
 				instantiatedObjects.Add(dontDestroyOnLoadPrefabs[i]);
 			}
 		}
@@ -41,10 +41,10 @@ public class WorldInit : MonoBehaviour
 		{
 			if(randomSpawn.Length > 0)
 			{
-				GameObject g3 = randomSpawn.RandomItem();
-				if(g3 != null)
+				GameObject prefab = randomSpawn.RandomItem();
+				if(prefab != null)
 				{
-					Instantiate(g3);
+					Instantiate(prefab);
 				}
 			}
 		}

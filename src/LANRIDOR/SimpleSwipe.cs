@@ -10,7 +10,7 @@ namespace LANRIDOR{
 		public float dx, dy; //кол-во смещений панели в текущем кадре
 		public bool isUnscaledDeltaTime;
 		float mouseCurrX, mousePrevX, mouseCurrY, mousePrevY;
-		bool b;
+		bool tracking;
 		float dt;
 
 		public void SetIsOn(bool b){
@@ -27,7 +27,7 @@ namespace LANRIDOR{
 				if(Input.GetMouseButtonDown(0)){
 					// A press opens a tracking window that only runs out after 1000 seconds.
 					dt = 1000f;
-					b = true;
+					tracking = true;
 					dy = 0;
 					mouseCurrX = Input.mousePosition.x; mousePrevX = mouseCurrX;
 					mouseCurrY = Input.mousePosition.y; mousePrevY = mouseCurrY;
@@ -35,13 +35,13 @@ namespace LANRIDOR{
 				// Releasing clears the deltas and disables tracking.
 				if(Input.GetMouseButtonUp(0)){
 					isOn = false;
-					b = false;
+					tracking = false;
 					dy = 0;
 					dx = 0;
 				}
 				if(dt < 0f){
 					dt = 0;
-					b = false;
+					tracking = false;
 				}else{
 					if(isUnscaledDeltaTime){
 						dt -= Time.unscaledDeltaTime;
@@ -49,7 +49,7 @@ namespace LANRIDOR{
 						dt -= Time.deltaTime;
 					}
 
-					if(b){
+					if(tracking){
 						mousePrevX = mouseCurrX;
 						mouseCurrX = Input.mousePosition.x;
 						dx = mouseCurrX - mousePrevX;
