@@ -95,7 +95,7 @@ public class SleepAbility : ActiveAbility
 		// WaitForSeconds would not finish while timeScale is 0. The earlier 1.5 s wait still runs
 		// on scaled time.
 		Time.timeScale = 0;
-		UIController.Instance.ShowProgressBar(sleepSprite, 0, 1, 5, true);
+		UIController.Instance.ShowProgressBar(sleepSprite, 0, 1, sleepTime, true);
 		//Ожидание
 		float startTime = Time.realtimeSinceStartup;
 		while (startTime + 6 > Time.realtimeSinceStartup)

@@ -217,7 +217,7 @@ namespace Adman
             }
 
             if(impression != null)
-                statData.Append("impression", GetXmlCData(impression.InnerText));
+                statData.Append(AdmanStat.Impression, GetXmlCData(impression.InnerText));
 
             // Собираю информацию по аудио.
             AdmanSoundData soundData = new AdmanSoundData(
