@@ -68,11 +68,11 @@ public class AgressiveAbility : PassiveAbility
 
             if (distSqr > letItGoRadiusSquared)
             {
-                ReactivateAgresiv();
+                DeactivateAgressive();
             }
             else if (invisibleAbilityPlayer.activeInvisible)
             {
-                ReactivateAgresiv();
+                DeactivateAgressive();
             }
         }
 
@@ -87,7 +87,7 @@ public class AgressiveAbility : PassiveAbility
         }
     }
 
-    void ReactivateAgresiv()
+    void DeactivateAgressive()
     {
         activated = false;
 

@@ -256,7 +256,7 @@ namespace LANRIDOR
             GBNHZinit.AddOnLoadListener(new System.Action<bool>(AdsLoaded));
         }
 
-        void AdsLoaded(bool ch)
+        void AdsLoaded(bool loaded)
         {
             mainPanel.SetActive(true);
             loadingPanel.SetActive(false);
