@@ -178,7 +178,7 @@ namespace LANRIDOR
             // выравнивание кнопок выбора уровня в зависимости от количества уровней
             if (LevelMax <= 4)
             {
-                panelLevel.transform.position += new Vector3(0, System.Convert.ToInt32(Screen.width / 10), 0);
+                panelLevel.transform.position += new Vector3(0, Screen.width / 10, 0);
                 panelLevel.constraintCount = 1;
                 panelLevel.childAlignment = TextAnchor.MiddleCenter;
 
